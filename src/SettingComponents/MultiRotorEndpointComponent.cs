@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Drawing.Printing;
+using System.Drawing;
+using LanreTra.ProductData;
+using System.Windows.Controls;
+
+namespace LanreTra.SettingComponents
+{
+    /// <summary>
+    /// Hands every setting operation to the MultiRotorEndpoint panel. The panel decides for itself
+    /// about real-time updates, memory updates, data and printing.
+    /// </summary>
+    public class MultiRotorEndpointComponent : SettingComponent
+    {
+        readonly ControllerSettingValue _setting;
+        readonly UserControl _control;
+
+        public MultiRotorEndpointComponent(ControllerSettingValue setting)
+        {
+            // Assigned before the panel is built, so Setting is already available when the panel's
+            // constructor runs.
+            _setting = setting;
+            _setting.Component = this;
+
+            _control = new MultiRotorEndpoint(this);
+        }
+
+        public ControllerSettingValue Setting => _setting;
+
+        public UserControl Display => _control;
+
+        public override UserControl GetDisplay() { return _control; }
+        public override ControllerSettingValue GetSetting() { return _setting; }
+        public override void Disable(bool disable) { (_control as MultiRotorEndpoint)?.Disable(disable); }
+        public override void LoadSetting(Props settings, bool remove) { (_control as MultiRotorEndpoint)?.LoadSetting(settings, remove); }
+        public override void LocalizeForm() { (_control as MultiRotorEndpoint)?.LocalizeForm(); }
+        public override void RealTimeSettingsUpdate() { (_control as MultiRotorEndpoint)?.RealTimeSettingsUpdate(); }
+        public override void SetDefault() { (_control as MultiRotorEndpoint)?.SetDefault(); }
+        public override void SetDisabledValue() { (_control as MultiRotorEndpoint)?.SetDisabledValue(); }
+        public override void SetFromMemoryArea(byte[] memoryArea) { (_control as MultiRotorEndpoint)?.SetFromMemoryArea(memoryArea); }
+        public override void StoreSetting(Props settings) { (_control as MultiRotorEndpoint)?.StoreSetting(settings); }
+        public override string GetDisabledSettingKeyList() { return ""; }
+        /// <summary>
+        /// If the control is not a MultiRotorEndpoint, no update is reported, for both real-time
+        /// and memory updates.
+        /// </summary>
+        public override bool RealTimeUpdate() { return (_control as MultiRotorEndpoint)?.RealTimeUpdate() ?? false; }
+        public override bool MemoryUpdate() { return (_control as MultiRotorEndpoint)?.MemoryUpdate() ?? false; }
+        public override byte[] GetData() { return (_control as MultiRotorEndpoint)?.GetData(); }
+        /// <summary>
+        /// Falling back to y leaves the print position unchanged when the panel gives no result.
+        /// </summary>
+        public override float PrintSetting(PrintPageEventArgs e, Font printFont, float x, float y, float spacing) { return (_control as MultiRotorEndpoint)?.PrintSetting(e, printFont, x, y, spacing) ?? y; }
+        public override List<SettingComponent> GetSettingComponents() { return new List<SettingComponent> { this }; }
+    }
+}
