@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using ScottPlot.Plottable;
 using System.Drawing;
+using LanreTra.UserData;
 
 namespace LanreTra
 {

@@ -8,6 +8,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using LanreTra.UserData;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Security.Policy;
@@ -999,7 +1000,7 @@ namespace LanreTra
             // The RPM menu item uses this same handler.
             SettingComponents.MotorAndGearingForm mgf = new SettingComponents.MotorAndGearingForm(_gearRatio, _pinonSize, _mainGearSize, false, _kv, _numPoles, 9999999, 9999.0, "gvmagf");
             mgf.ShowDialog();
-            if (mgf.Result == System.Windows.Forms.DialogResult.OK)
+            if (mgf.Result == LanreTra.DialogResult.OK)
             {
                 // All values are stored before ShowSession, whose rebuild is handed this window,
                 // and channel visibility is kept.

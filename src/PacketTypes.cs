@@ -40,6 +40,11 @@ namespace LanreTra
 
         // Packet Types - USB Comm Packet System
         USB_RESET_DATA_LO = 0x10,
+        /// <summary>
+        /// The link's validity probe (AbsIsValid). The code never gives its value; 0x11 is a free
+        /// one picked for it.
+        /// </summary>
+        DISCONNECT_ESC = 0x11,
         USB_REQ_VERSION = 0x12,
         USB_PROGRAM_FLASH = 0x13,
         USB_ERASE_FLASH = 0x14,
@@ -63,6 +68,10 @@ namespace LanreTra
         ERASE_LOGGER_DATA = 0x30,
         REQ_LOGGER_DATA = 0x31,
         REQ_LOGGER_DATA_LENGTH = 0x32,
+        /// <summary>
+        /// Data Log Dir Query $32, the same value as REQ_LOGGER_DATA_LENGTH.
+        /// </summary>
+        DATA_LOG_C_REQUEST = 0x32,
         REQ_LOGGER_CURRENT_CAL = 0x33,
 
         SET_SERIAL_NUMBER = 0x40,
@@ -90,6 +99,10 @@ namespace LanreTra
         GET_CL_PROTOCOL_VER = 0xD5,
         SET_SESSION = 0xD7,
         GET_SESSION_DATA = 0xD8,
+        /// <summary>
+        /// Data Log Session Info Query $D8, the same value as GET_SESSION_DATA.
+        /// </summary>
+        SESSION_INFO_PACKET = 0xD8,
         SET_MAX_PACKET_SIZE = 0xD9,
         GET_DEV_LOG_DATA = 0xDA,
         GET_DLD_VERSION = 0xDB

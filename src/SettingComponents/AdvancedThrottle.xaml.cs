@@ -1199,7 +1199,7 @@ namespace LanreTra.SettingComponents {
             form.CurrentBatteryType = _batteryType;
             form.NumberOfCells = _numberOfCells;
             AppData.Instance.Main.AddWindow(form.WindowKey, form, showDialog);
-            if (form.Result.Equals(System.Windows.Forms.DialogResult.OK)) {
+            if (form.Result == LanreTra.DialogResult.OK) {
                 _batteryType = form.CurrentBatteryType;
                 _cellVoltage = form.NominalCellVoltage;
                 _numberOfCells = form.NumberOfCells;
@@ -1218,7 +1218,7 @@ namespace LanreTra.SettingComponents {
             MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, minMotorKV, maxMotorRatio, "mgf");
 
             AppData.Instance.Main.AddWindow(form.WindowKey, form, showDialog);
-            if (form.Result.Equals(System.Windows.Forms.DialogResult.OK)) {
+            if (form.Result == LanreTra.DialogResult.OK) {
                 _ratio = form.GearRatio;
                 _pinion = form.Pinion;
                 _mainGear = form.MainGear;

@@ -223,7 +223,7 @@ namespace LanreTra.SettingComponents
                 // displayed last.
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
-                    GraphViewerWindow graphWindow = new GraphViewerWindow("", AppData.Instance.Current.Controller.Name);
+                    GraphViewerWindow graphWindow = new GraphViewerWindow("", AppData.Instance.Current.Controller.Name, null, 2, 1, 0);
                     graphWindow.Show();
                     graphWindow.AddSessions(logs);
                     graphWindow.ShowFirstSession();

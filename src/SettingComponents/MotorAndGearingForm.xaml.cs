@@ -125,7 +125,7 @@ namespace LanreTra.SettingComponents
 			}
 			var form = new AltMethodInstructions();
 			form.ShowDialog();
-			if (form.Result.Equals(LanreTra.DialogResult.OK))
+			if (form.Result == System.Windows.Forms.DialogResult.OK)
 			{
 				rbSpec.IsChecked = true;
 				if (form.TestResult == -1)

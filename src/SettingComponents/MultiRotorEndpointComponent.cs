@@ -9,12 +9,17 @@ namespace LanreTra.SettingComponents
     /// <summary>
     /// Hands every setting operation to the MultiRotorEndpoint panel. The panel decides for itself
     /// about real-time updates, memory updates, data and printing.
+    /// Wraps a MultiRotorEndpoint control and forwards every SettingComponent call to it.
     /// </summary>
     public class MultiRotorEndpointComponent : SettingComponent
     {
         readonly ControllerSettingValue _setting;
         readonly UserControl _control;
 
+        /// <summary>
+        /// _setting is assigned before the control is built because the control's constructor reads
+        /// Setting to find its options. That constructor throws if a required option is missing.
+        /// </summary>
         public MultiRotorEndpointComponent(ControllerSettingValue setting)
         {
             // Assigned before the panel is built, so Setting is already available when the panel's
@@ -43,14 +48,22 @@ namespace LanreTra.SettingComponents
         /// <summary>
         /// If the control is not a MultiRotorEndpoint, no update is reported, for both real-time
         /// and memory updates.
+        /// Always false here because the control never asks for real-time updates. Endpoints travel
+        /// in the memory block returned by GetData.
         /// </summary>
         public override bool RealTimeUpdate() { return (_control as MultiRotorEndpoint)?.RealTimeUpdate() ?? false; }
         public override bool MemoryUpdate() { return (_control as MultiRotorEndpoint)?.MemoryUpdate() ?? false; }
+        /// <summary>
+        /// The control's 8-byte endpoint block.
+        /// </summary>
         public override byte[] GetData() { return (_control as MultiRotorEndpoint)?.GetData(); }
         /// <summary>
         /// Falling back to y leaves the print position unchanged when the panel gives no result.
         /// </summary>
         public override float PrintSetting(PrintPageEventArgs e, Font printFont, float x, float y, float spacing) { return (_control as MultiRotorEndpoint)?.PrintSetting(e, printFont, x, y, spacing) ?? y; }
+        /// <summary>
+        /// Contributes only itself, with no child components.
+        /// </summary>
         public override List<SettingComponent> GetSettingComponents() { return new List<SettingComponent> { this }; }
     }
 }

@@ -1,0 +1,57 @@
+using LanreTra;
+using LanreTra.ProductData;
+using Xunit;
+
+namespace LanreTra.Tests
+{
+    /// <summary>
+    /// The JSON tree that every product-data parser reads, and the firmware-code store built on it.
+    /// </summary>
+    public class ProductDataTests
+    {
+        [Fact]
+        public void JsonValue_WrittenTreeReadsBackWithScalarsAsStrings()
+        {
+            JsonValue root = JsonValue.ReadStringToJsonValue("{\"RV\":{\"rv1\":{\"t\":\"10\",\"d\":\"2020\"}},\"n\":5,\"ok\":true}");
+
+            JsonValue again = JsonValue.ReadStringToJsonValue(root.OutputToString(false));
+
+            Assert.Equal("10", again.GetSubValue("RV").GetSubValue("rv1").GetSubValue("t").Value);
+            Assert.Equal("5", again.GetSubValue("n").Value);
+            // A JSON true is kept as "True", which the "1" flags of the parsers do not accept.
+            Assert.Equal("True", again.GetSubValue("ok").Value);
+            Assert.Null(again.GetSubValue("missing"));
+        }
+
+        [Fact]
+        public void FirmwareCodeManager_FindsCodesByKeyAndVersionAndLaterEntriesReplaceEarlier()
+        {
+            JsonValue head = JsonValue.ReadStringToJsonValue(
+                "{\"FWC\":{\"FW1\":{\"k\":\"1\",\"fwk\":\"A\",\"dslv\":\"LT100\",\"dslc\":\"old\"}," +
+                "\"FW2\":{\"k\":\"2\",\"fwk\":\"A\",\"dslv\":\"LT101\",\"dslc\":\"new\"}}}");
+
+            FirmwareCodeManager manager = new FirmwareCodeManager(head);
+
+            Assert.Equal("new", manager.GetCodeForFwKey("A").DslCode);
+            Assert.True(manager.ContainsVerion("LT101"));
+            Assert.Null(manager.GetCodeForFwKey("B"));
+
+            Assert.True(manager.DeleteCodeForFwKey("A"));
+            Assert.False(manager.ContainsVerion("LT101"));
+            Assert.False(manager.DeleteCodeForFwKey("A"));
+        }
+
+        [Fact]
+        public void FirmwareCodeManager_JsonOutputReadsBackIntoANewManager()
+        {
+            JsonValue head = JsonValue.ReadStringToJsonValue("{\"FWC\":{\"FW7\":{\"k\":\"7\",\"fwk\":\"K\",\"fmt\":\"2\",\"dslv\":\"LT200\"}}}");
+            FirmwareCodeManager manager = new FirmwareCodeManager(head);
+
+            FirmwareCodeManager copy = new FirmwareCodeManager(JsonValue.ReadStringToJsonValue(manager.GetJson().OutputToString(false)));
+
+            FirmwareCode code = copy.GetCodeForVersion("LT200");
+            Assert.Equal(7, code.Key);
+            Assert.Equal(2, code.Format);
+        }
+    }
+}
