@@ -120,6 +120,10 @@ namespace LanreTra
       if (val != null)
         _rippleColor = Color.FromArgb (Convert.ToInt32 (val.Value));
 
+      val = settings.GetSubValue ("CurrentColor");
+      if (val != null)
+        _currentColor = Color.FromArgb (Convert.ToInt32 (val.Value));
+
       val = settings.GetSubValue ("PowerColor");
       if (val != null)
         _powerColor = Color.FromArgb (Convert.ToInt32 (val.Value));
@@ -147,6 +151,10 @@ namespace LanreTra
       val = settings.GetSubValue ("AuxColor");
       if (val != null)
         _auxColor = Color.FromArgb (Convert.ToInt32 (val.Value));
+
+      val = settings.GetSubValue ("BecVoltageColor");
+      if (val != null)
+        _becVoltageColor = Color.FromArgb (Convert.ToInt32 (val.Value));
 
       val = settings.GetSubValue ("MotorTempColor");
       if (val != null)
@@ -180,6 +188,7 @@ namespace LanreTra
 
       json.AddSubValue (new JsonValue() { Name = "VoltageColor", Value = _voltageColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "RippleColor", Value = _rippleColor.ToArgb().ToString() });
+      json.AddSubValue (new JsonValue() { Name = "CurrentColor", Value = _currentColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "PowerColor", Value = _powerColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "TempColor", Value = _tempColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "SpeedColor", Value = _speedColor.ToArgb().ToString() });
@@ -187,6 +196,7 @@ namespace LanreTra
       json.AddSubValue (new JsonValue() { Name = "PowerOutColor", Value = _powerOutColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "CapacityColor", Value = _capacityColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "AuxColor", Value = _auxColor.ToArgb().ToString() });
+      json.AddSubValue (new JsonValue() { Name = "BecVoltageColor", Value = _becVoltageColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "MotorTempColor", Value = _motorTempColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "TimingColor", Value = _timingColor.ToArgb().ToString() });
       json.AddSubValue (new JsonValue() { Name = "AccelerationColor", Value = _accelerationColor.ToArgb().ToString() });

@@ -2,10 +2,14 @@ using LanreTra;
 using LanreTra.ProductData;
 using Xunit;
 
+// Tests share AppData.Instance and the simulated ESC, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LanreTra.Tests
 {
     /// <summary>
-    /// The JSON tree that every product-data parser reads, and the firmware-code store built on it.
+    /// The JSON tree that every product-data parser and the graph viewer's settings file read, and
+    /// the firmware-code store built on it.
     /// </summary>
     public class ProductDataTests
     {
@@ -52,6 +56,21 @@ namespace LanreTra.Tests
             FirmwareCode code = copy.GetCodeForVersion("LT200");
             Assert.Equal(7, code.Key);
             Assert.Equal(2, code.Format);
+        }
+
+        [Fact]
+        public void GraphViewerSettings_EveryColourIsWrittenAndReadBack()
+        {
+            GraphViewerSettings settings = new GraphViewerSettings(new JsonValue());
+            settings.CurrentColor = System.Drawing.Color.Gold;
+            settings.BecVoltageColor = System.Drawing.Color.Olive;
+            settings.VoltageColor = System.Drawing.Color.Aqua;
+
+            GraphViewerSettings again = new GraphViewerSettings(JsonValue.ReadStringToJsonValue(settings.GetOutput().OutputToString(false)));
+
+            Assert.Equal(System.Drawing.Color.Gold.ToArgb(), again.CurrentColor.ToArgb());
+            Assert.Equal(System.Drawing.Color.Olive.ToArgb(), again.BecVoltageColor.ToArgb());
+            Assert.Equal(System.Drawing.Color.Aqua.ToArgb(), again.VoltageColor.ToArgb());
         }
     }
 }
