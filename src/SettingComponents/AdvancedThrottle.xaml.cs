@@ -604,8 +604,8 @@ namespace LanreTra.SettingComponents {
             _initalSpool.LoadSetting(settings, remove);
             _headSpeedChangeRate.LoadSetting(settings, remove);
             try {
-                cbVehicleType.SelectedItem = settings.GetProperty("Vehicle Type");
-                cbThrottleType.SelectedItem = settings.GetProperty("Throttle Type");
+                cbVehicleType.Text = settings.GetProperty("Vehicle Type");
+                cbThrottleType.Text = settings.GetProperty("Throttle Type");
                 if (settings.GetProperty("Vehicle Setup - Battery Type") != null) {
                     // _setFromDialog keeps BatteryVoltage_TextChanged from overwriting the loaded
                     // _cellVoltage. Completeness is then set explicitly.

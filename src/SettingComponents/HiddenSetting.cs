@@ -30,7 +30,7 @@ namespace LanreTra.SettingComponents {
 			_default = new byte[_component.Setting.Base.DataSize];
 
 			// This title text, read at construction, is the property key used by load and store.
-			_name = _component.Setting.Base.Title.GetText();
+			_name = _component.Setting.Base.Title.GetEnText();
 
 			// Options are taken in ascending value order, so if several are flagged as default,
 			// the highest value wins.

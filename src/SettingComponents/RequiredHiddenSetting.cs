@@ -34,7 +34,7 @@ namespace LanreTra.SettingComponents
             // DefaultValue. If several are flagged, the last in ascending Value order wins.
             _data = new byte[_component.Setting.Base.DataSize];
             _default = new byte[_component.Setting.Base.DataSize];
-            _name = _component.Setting.Base.Title.GetText();
+            _name = _component.Setting.Base.Title.GetEnText();
 
             foreach (ControllerSettingOption option in _component.Setting.Base.Options.OrderBy(o => o.Value))
             {

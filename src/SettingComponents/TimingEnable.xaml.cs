@@ -56,7 +56,7 @@ namespace LanreTra.SettingComponents
                         rpm_enabled = true;
                         break;
                     case "TIME_ENABLED":
-                        time_enabled = false;
+                        time_enabled = true;
                         break;
                     default:
                         ComboBoxItem newItem = new ComboBoxItem();
@@ -72,10 +72,10 @@ namespace LanreTra.SettingComponents
             _custom.Tag = new ControllerSettingOption();
             cbTiming.Items.Add(_custom);
 
-            cbTiming.Items.Clear();
+            cbEnable.Items.Clear();
             var disabled = new ComboBoxItem();
             disabled.Content = AppData.Instance.MultiLang.GetStringByID("Disabled");
-            cbTiming.Items.Add(disabled);
+            cbEnable.Items.Add(disabled);
 
             // The RPM entry's Tag is a string, not a ControllerSettingOption. Code that casts Tag
             // with "as" therefore treats this entry as having no option.
@@ -84,7 +84,7 @@ namespace LanreTra.SettingComponents
                 ComboBoxItem newItem = new ComboBoxItem();
                 newItem.Content = AppData.Instance.MultiLang.GetStringByID("RPMBasedTiming");
                 newItem.Tag = "RPM";
-                cbTiming.Items.Add(newItem);
+                cbEnable.Items.Add(newItem);
             }
 
             if (time_enabled)
@@ -92,7 +92,7 @@ namespace LanreTra.SettingComponents
                 ComboBoxItem newItem = new ComboBoxItem();
                 newItem.Content = AppData.Instance.MultiLang.GetStringByID("TimeBasedTiming");
                 newItem.Tag = "TIME";
-                cbTiming.Items.Add(newItem);
+                cbEnable.Items.Add(newItem);
             }
         }
 
@@ -198,9 +198,9 @@ namespace LanreTra.SettingComponents
                 if (value > 0)
                 {
                     cbEnable.SelectedIndex = enable > 0 ? 2 : 1;
-                    foreach (NameVal item in cbTiming.Items)
+                    foreach (ComboBoxItem item in cbTiming.Items)
                     {
-                        if (item.Value == value)
+                        if (item.Tag is ControllerSettingOption opt && opt.Value == value)
                         {
                             cbTiming.SelectedItem = item;
                             return;
@@ -294,7 +294,7 @@ namespace LanreTra.SettingComponents
             if (cbEnable.SelectedIndex == 0)
                 return array;
 
-            if (((NameVal)cbTiming.SelectedItem).Equals(_custom))
+            if (cbTiming.SelectedItem.Equals(_custom))
             {
                 switch (_component.Setting.Base.DataType)
                 {
@@ -314,20 +314,20 @@ namespace LanreTra.SettingComponents
                 switch (_component.Setting.Base.DataType)
                 {
                     case SettingDataType.Byte:
-                        array = SettingComponent.ToCygnalByte(((NameVal)cbTiming.SelectedItem).Value);
+                        array = SettingComponent.ToCygnalByte(((ControllerSettingOption)((ComboBoxItem)cbTiming.SelectedItem).Tag).Value);
                         break;
                     case SettingDataType.CygnalShort:
-                        array = SettingComponent.ToCygnalShort(((NameVal)cbTiming.SelectedItem).Value, true);
+                        array = SettingComponent.ToCygnalShort(((ControllerSettingOption)((ComboBoxItem)cbTiming.SelectedItem).Tag).Value, true);
                         break;
                     case SettingDataType.CygnalInt:
-                        array = SettingComponent.ToCygnalInt(((NameVal)cbTiming.SelectedItem).Value, true);
+                        array = SettingComponent.ToCygnalInt(((ControllerSettingOption)((ComboBoxItem)cbTiming.SelectedItem).Tag).Value, true);
                         break;
                 }
             }
-            // Address is used as a 1-based index here. Bit 7 of that byte is set only for cbEnable
-            // index 2. For example, advance 21 gives 0x95, the same layout that SetFromMemoryArea
-            // reads.
-            array[_component.Setting.Base.Address - 1] |= (byte)(cbEnable.SelectedIndex == 2 ? 0x80 : 0);
+            // array holds only this setting's bytes, so the byte at Address is array[0]. Bit 7 of
+            // that byte is set only for cbEnable index 2. For example, advance 21 gives 0x95, the
+            // same layout that SetFromMemoryArea reads.
+            array[0] |= (byte)(cbEnable.SelectedIndex == 2 ? 0x80 : 0);
 
             return array;
         }

@@ -585,7 +585,7 @@ namespace LanreTra.SettingComponents
         /// <exception cref="System.Exception">No value to set the setting.</exception>
         public void LoadSetting(Props settings, bool remove)
         {
-            string val = _name + "- Start RPM";
+            string val = _name + " - Start RPM";
             // A preset is found by its English title, compared without regard to case. Anything
             // else is treated as a custom number.
             string code = settings.GetProperty(val);
@@ -637,7 +637,7 @@ namespace LanreTra.SettingComponents
 
             // The end is read after the start so it is matched against the end list already
             // rebuilt for the loaded start.
-            val = _name + "- End RPM";
+            val = _name + " - End RPM";
             code = settings.GetProperty(val);
 
             if (code == null)
