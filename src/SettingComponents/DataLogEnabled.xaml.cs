@@ -316,6 +316,80 @@ namespace LanreTra.SettingComponents
             }
         }
 
+        /// <summary>
+        /// Builds the channel mask from the checked boxes, the inverse of SetCurrentVal: 0x01
+        /// voltage, 0x02 ripple, 0x04 current, 0x08 controller temperature, 0x10 throttle, 0x20
+        /// motor power, 0xC0 RPM, 0x100 governor gain, 0x200 BEC voltage, 0x400 motor temperature.
+        /// Unchecked or disabled boxes contribute nothing.
+        /// </summary>
+        public int GetCurrentVal()
+        {
+            int val = 0;
+            if (this.cbxBatteryVoltage.IsChecked == true && this.cbxBatteryVoltage.IsEnabled) val |= 0x01;
+            if (this.cbxBatteryRipple.IsChecked == true && this.cbxBatteryRipple.IsEnabled) val |= 0x02;
+            if (this.cbxBatteryCurrent.IsChecked == true && this.cbxBatteryCurrent.IsEnabled) val |= 0x04;
+            if (this.cbxControllerTemp.IsChecked == true && this.cbxControllerTemp.IsEnabled) val |= 0x08;
+            if (this.cbxThrottleInput.IsChecked == true && this.cbxThrottleInput.IsEnabled) val |= 0x10;
+            if (this.cbxMotorPower.IsChecked == true && this.cbxMotorPower.IsEnabled) val |= 0x20;
+            if (this.cbxRPM.IsChecked == true && this.cbxRPM.IsEnabled) val |= 0xC0;
+            if (this.cbxGovGain.IsChecked == true && this.cbxGovGain.IsEnabled) val |= 0x100;
+            if (this.cbxBecVoltage.IsChecked == true && this.cbxBecVoltage.IsEnabled) val |= 0x200;
+            if (this.cbxMotorTemp.IsChecked == true && this.cbxMotorTemp.IsEnabled) val |= 0x400;
+            return val;
+        }
+
+        /// <summary>
+        /// Shows the recording time the log memory holds for the checked channels, as
+        /// DataLogEnabledV2 does: delta logging counts as one more value and extended logging one
+        /// more, and the compression rate applies only to delta logging. With SMART_ESTIMATED_TIME
+        /// the single estimate uses the rate the frequency setting passed in.
+        /// </summary>
+        public void UpdateEstimatedTime()
+        {
+            int total = _deltaLogging ? 1 : 0;
+            foreach (CheckBox item in new[] { cbxBatteryVoltage, cbxBatteryRipple, cbxBatteryCurrent, cbxControllerTemp,
+                cbxThrottleInput, cbxMotorPower, cbxRPM, cbxGovGain, cbxBecVoltage, cbxMotorTemp })
+            {
+                if (item.IsChecked == true)
+                    total++;
+            }
+
+            if (_extendedLog)
+                total++;
+
+            if (total > 0)
+            {
+                if (_deltaLogging)
+                {
+                    if (_smartTimeEstimation)
+                    {
+                        // A frequency of zero means logging is off, and would divide by zero.
+                        if (_dataLogFrequency == 0)
+                        {
+                            lblEstTimeHeader.Content = AppData.Instance.MultiLang.GetStringByID("LoggingDisabled");
+                            lblEstTime.Content = "";
+                            return;
+                        }
+                        lblEstTimeHeader.Content = AppData.Instance.MultiLang.GetStringByID("EstimatedTime") + ": ";
+                        lblEstTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / _dataLogFrequency * _magicalCompressionRate)).ToString() + " " + AppData.Instance.MultiLang.GetStringByID("At") + " " + _dataLogFrequency.ToString() + "Hz";
+                        return;
+                    }
+
+                    lbl1hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total * _magicalCompressionRate)).ToString();
+                    lbl2hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 2 * _magicalCompressionRate)).ToString();
+                    lbl5hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 5 * _magicalCompressionRate)).ToString();
+                    lbl10hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 10 * _magicalCompressionRate)).ToString();
+                }
+                else
+                {
+                    lbl1hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total)).ToString();
+                    lbl2hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 2.0)).ToString();
+                    lbl5hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 5.0)).ToString();
+                    lbl10hzTime.Content = TimeSpan.FromSeconds(Math.Round(_datalogSize / total / 10.0)).ToString();
+                }
+            }
+        }
+
         public byte[] GetData()
         {
             int val = GetCurrentVal();

@@ -88,10 +88,6 @@ namespace USBExpress
 
         private byte[] _logMemory;
 
-        /// <summary>
-        /// The link's own firmware image, 64 KiB.
-        /// </summary>
-        private byte[] _linkImage;
 
         private string _bootloaderVersion;
 
@@ -140,6 +136,11 @@ namespace USBExpress
         /// The version text of the running firmware (at most 8 characters go out).
         /// </summary>
         public string FirmwareVersion { get; set; }
+
+        /// <summary>
+        /// The link's own firmware image, 64 KiB.
+        /// </summary>
+        public byte[] LinkImage { get; private set; }
 
         /// <summary>
         /// The unlocked feature bits.
@@ -210,7 +211,7 @@ namespace USBExpress
                 ProgramMemory = new byte[256];
                 ThrottleMemory = new byte[512];
                 FlashImage = Erased(ImageSize);
-                _linkImage = Erased(ImageSize);
+                LinkImage = Erased(ImageSize);
                 _logMemory = Erased(LogMemorySize);
                 _sessions.Clear();
                 FirmwareVersion = "LT100";
@@ -477,10 +478,10 @@ namespace USBExpress
                     return Reply(Ack);
 
                 case UsbEraseFlash:
-                    Fill(_linkImage);
+                    Fill(LinkImage);
                     return Reply(Ack);
                 case UsbProgramFlash:
-                    Program(_linkImage, address, request);
+                    Program(LinkImage, address, request);
                     return Reply(Ack);
                 case UsbInstallFlash:
                 case UsbResetProcessor:

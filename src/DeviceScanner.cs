@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Threading;
+using LanreTra.UserData;
+using USBExpress;
+
+namespace LanreTra
+{
+    //*******************************************************
+
+    /// <summary>
+    /// Watches for links: once a second (on the UI thread) it looks for USB, HID and CDC links,
+    /// opens a session for each new one that answers, and ends the session of a link that is no
+    /// longer attached. Links are told apart by GetName().
+    /// </summary>
+    public class DeviceScanner
+    {
+        private DispatcherTimer _timer;
+
+        //**************************************************************
+        /// <summary>
+        /// Starts scanning about once a second. Call on the UI thread.
+        /// </summary>
+        public void Start()
+        {
+            if (_timer == null)
+            {
+                _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                _timer.Tick += Timer_Tick;
+            }
+            _timer.Start();
+
+        }//Start
+
+        //**************************************************************
+        /// <summary>
+        /// Stops scanning; sessions stay as they are.
+        /// </summary>
+        public void Stop()
+        {
+            _timer?.Stop();
+
+        }//Stop
+
+        //**************************************************************
+        /// <summary>
+        /// Scans, then shows the new sessions' tabs and starts them here on the UI thread
+        /// (Session.Start builds their setting views and starts their polling).
+        /// </summary>
+        private void Timer_Tick(object sender, EventArgs e)
+        {
+            List<Session> added = Scan();
+            if (added.Count > 0)
+            {
+                AppData.Instance.Main?.Update();
+            }
+            foreach (Session session in added)
+            {
+                session.Start();
+            }
+
+        }//Timer_Tick
+
+        //**************************************************************
+        /// <summary>
+        /// One pass. Each link kind is looked up on its own, and a kind whose lookup fails (the
+        /// HID and CDC lookups do on Linux) is left out: its sessions are neither ended nor
+        /// added. A new link is opened and gets a session only if it answers the validity probe.
+        /// A session whose link went away is removed (RemoveDisplay stops it and closes the link).
+        /// Touches no WPF type (MainWindow included): the new sessions are returned, and the
+        /// timer's tick shows and starts them.
+        /// </summary>
+        /// <returns>The sessions opened in this pass</returns>
+        public List<Session> Scan()
+        {
+            List<Session> added = new List<Session>();
+
+            List<CommDevice> found = new List<CommDevice>();
+            HashSet<Type> scannedKinds = new HashSet<Type>();
+
+            try
+            {
+                found.AddRange(UsbDevice.GetDevices().Select(d => new UsbCommDevice(d)));
+                scannedKinds.Add(typeof(UsbCommDevice));
+            }
+            catch (Exception)
+            {
+                // No USB lookup this pass.
+            }
+
+            try
+            {
+                found.AddRange(UsbHidCommDevice.GetHIDDevices());
+                scannedKinds.Add(typeof(UsbHidCommDevice));
+            }
+            catch (Exception)
+            {
+                // No HID lookup this pass.
+            }
+
+            try
+            {
+                found.AddRange(CdcCommDevice.GetCDCDevices());
+                scannedKinds.Add(typeof(CdcCommDevice));
+            }
+            catch (Exception)
+            {
+                // No CDC lookup this pass (CDC_Device reads the Windows registry).
+            }
+
+            HashSet<string> foundNames = new HashSet<string>(found.Select(d => d.GetName()));
+
+            // Links that went away end their sessions. Demo sessions have no link.
+            foreach (Session session in AppData.Instance.SessionList.ToList())
+            {
+                CommDevice link = session.CommDevice;
+                if (link != null && scannedKinds.Contains(link.GetType()) && !foundNames.Contains(link.GetName()))
+                {
+                    AppData.Instance.RemoveDisplay(session);
+                }
+            }
+
+            HashSet<string> sessionNames = new HashSet<string>(AppData.Instance.SessionList
+                .Where(s => s.CommDevice != null)
+                .Select(s => s.CommDevice.GetName()));
+
+            foreach (CommDevice commDevice in found)
+            {
+                if (sessionNames.Contains(commDevice.GetName()))
+                {
+                    continue;
+                }
+
+                try
+                {
+                    commDevice.Open();
+                    if (!commDevice.IsValid())
+                    {
+                        commDevice.Close();
+                        continue;
+                    }
+                }
+                catch (CommException)
+                {
+                    continue;
+                }
+
+                Session session = new Session(commDevice);
+                AppData.Instance.SessionList.Add(session);
+                sessionNames.Add(commDevice.GetName());
+                added.Add(session);
+            }
+
+            return added;
+
+        }//Scan
+
+    }//class DeviceScanner
+}
