@@ -89,6 +89,8 @@ namespace LanreTra.SettingComponents
             cbox.Tag = opt;
             cbox.VerticalAlignment = VerticalAlignment.Center;
             cbox.SetResourceReference(Button.StyleProperty, "checkStyle");
+            cbox.Checked += CheckBox_CheckedChanged;
+            cbox.Unchecked += CheckBox_CheckedChanged;
             _checkBoxes.Add(cbox);
             grid.Children.Add(cbox);
             spMainStack.Children.Add(grid);

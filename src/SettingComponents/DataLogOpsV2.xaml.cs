@@ -118,6 +118,8 @@ namespace LanreTra.SettingComponents
                 for (int i = 1; i <= sessionsCount; i++)
                 {
                     var sessionInfo = _component.Session.CommDevice.QueryLogSessionInfo(i);
+                    if (sessionInfo == null)
+                        break;
                     // The reply body is read as a short at offset 0, an int at offsets 2 to 5, and
                     // single bytes at offsets 6 and 7.
                     Datalog_Session_Header header = new Datalog_Session_Header(i, sessionInfo.GetBodyShort(0, true),

@@ -49,6 +49,7 @@ namespace LanreTra.SettingComponents
             try
             {
                 _val = settings.GetInt(_name.GetEnText());
+                LocalizeForm();
                 if (remove) settings.RemoveProperty(_name.GetEnText());
             }
             catch (Exception) { }

@@ -130,10 +130,10 @@ namespace LanreTra.SettingComponents
 
             grdHelp.Children.Add(new HelpControl(_component.Setting));
 
-            Start_ValueChanged(null, null);
-            End_ValueChanged(null, null);
             // From here on, changes to the up-downs recompute labels, counts and mulValue.
             _setup = true;
+            Start_ValueChanged(null, null);
+            End_ValueChanged(null, null);
         }
         /// <summary>
         /// Number Up Down change event

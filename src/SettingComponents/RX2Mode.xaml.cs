@@ -141,7 +141,7 @@ namespace LanreTra.SettingComponents {
                 val &= ~_checkboxOverlay;
             }
 
-            if (val > 0) {
+            if (value == null) {
                 SetDefault();
                 throw new Exception("No value to set '" + _name + ".'");
             }

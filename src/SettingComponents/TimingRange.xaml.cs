@@ -692,7 +692,7 @@ namespace LanreTra.SettingComponents
         private int GuiValueToInt(String val)
         {
             int result = 0;
-
+            if (!int.TryParse(val, out result)) result = -1;
             return result;
         }
 
