@@ -364,6 +364,11 @@ namespace LanreTra
             {
                 return e.Message;
             }
+            catch (TaskCanceledException e)
+            {
+                // A server that takes the connection but never answers ends in a time-out.
+                return e.Message;
+            }
         }
 
         /// <summary>

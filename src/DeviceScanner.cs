@@ -18,6 +18,12 @@ namespace LanreTra
     {
         private DispatcherTimer _timer;
 
+        /// <summary>
+        /// Names of attached links that did not answer the validity probe. They are not probed
+        /// again (each probe of a HID link opens it anew) until they are no longer attached.
+        /// </summary>
+        private readonly HashSet<string> _unanswered = new HashSet<string>();
+
         //**************************************************************
         /// <summary>
         /// Starts scanning about once a second. Call on the UI thread.
@@ -57,6 +63,13 @@ namespace LanreTra
             }
             foreach (Session session in added)
             {
+                // A link found while no session is displayed is shown at once, as a demo session
+                // is when it is opened; Start then shows its settings.
+                if (AppData.Instance.Current == null)
+                {
+                    AppData.Instance.Main?.ClickSession(session.Header);
+                    AppData.Instance.Current = session;
+                }
                 session.Start();
             }
 
@@ -66,7 +79,8 @@ namespace LanreTra
         /// <summary>
         /// One pass. Each link kind is looked up on its own, and a kind whose lookup fails (the
         /// HID and CDC lookups do on Linux) is left out: its sessions are neither ended nor
-        /// added. A new link is opened and gets a session only if it answers the validity probe.
+        /// added. A new link is opened and gets a session only if it answers the validity probe;
+        /// one that does not is not probed again until it is attached anew.
         /// A session whose link went away is removed (RemoveDisplay stops it and closes the link).
         /// Touches no WPF type (MainWindow included): the new sessions are returned, and the
         /// timer's tick shows and starts them.
@@ -110,12 +124,15 @@ namespace LanreTra
             }
 
             HashSet<string> foundNames = new HashSet<string>(found.Select(d => d.GetName()));
+            _unanswered.IntersectWith(foundNames);
 
-            // Links that went away end their sessions. Demo sessions have no link.
+            // Links that went away end their sessions; a link restarting after its own firmware
+            // update keeps its session. Demo sessions have no link.
             foreach (Session session in AppData.Instance.SessionList.ToList())
             {
                 CommDevice link = session.CommDevice;
-                if (link != null && scannedKinds.Contains(link.GetType()) && !foundNames.Contains(link.GetName()))
+                if (link != null && scannedKinds.Contains(link.GetType()) && !foundNames.Contains(link.GetName())
+                    && session.CurrentState != SessionState.updatingLink)
                 {
                     AppData.Instance.RemoveDisplay(session);
                 }
@@ -127,7 +144,7 @@ namespace LanreTra
 
             foreach (CommDevice commDevice in found)
             {
-                if (sessionNames.Contains(commDevice.GetName()))
+                if (sessionNames.Contains(commDevice.GetName()) || _unanswered.Contains(commDevice.GetName()))
                 {
                     continue;
                 }
@@ -138,6 +155,7 @@ namespace LanreTra
                     if (!commDevice.IsValid())
                     {
                         commDevice.Close();
+                        _unanswered.Add(commDevice.GetName());
                         continue;
                     }
                 }

@@ -224,7 +224,7 @@ namespace LanreTra
         /// </summary>
         private void BuildLanguageMenu()
         {
-            Style style = (Style)FindResource("checkStyle");
+            Style style = (Style)FindResource("languageMenuStyle");
             miLanguage.Items.Clear();
             foreach (CL_Language language in AppData.Instance.MultiLang.Languages)
             {
@@ -272,13 +272,15 @@ namespace LanreTra
 
         /// <summary>
         /// The history needs a session with a known controller, the debug panel and the link's
-        /// firmware update one with a link.
+        /// firmware update one with a link that no job is using (idle, or no ESC answering): a
+        /// second update, or one during a settings, firmware or log transfer, would mix packets.
         /// </summary>
         private void MiTools_SubmenuOpened(object sender, RoutedEventArgs e)
         {
             Session current = AppData.Instance.Current;
             miHistory.IsEnabled = current != null && current.Controller != null;
-            miDebug.IsEnabled = current != null && current.CommDevice != null;
+            miDebug.IsEnabled = current != null && current.CommDevice != null
+                && (current.CurrentState == SessionState.idle || current.CurrentState == SessionState.noDevice);
             miLinkFirmware.IsEnabled = miDebug.IsEnabled;
         }
 

@@ -577,11 +577,13 @@ namespace LanreTra.UserData
         /// <summary>
         /// Builds a component for every setting the factory has one for, in Index order, and gives
         /// it the ESC's area bytes (or its defaults in demo mode). A required setting whose bytes
-        /// differ from its default is set to the default.
+        /// differ from its default is set to the default. A component that rejects the ESC's
+        /// bytes has already selected its default; the user is told which ones did.
         /// </summary>
         private void BuildComponents()
         {
             _uiAttached = true;
+            List<string> rejected = new List<string>();
             foreach (ControllerSettingValue value in _settings.Values.OrderBy(v => v.Base.Index))
             {
                 SettingComponent component = SettingComponent.GetComponent(this, value);
@@ -604,7 +606,15 @@ namespace LanreTra.UserData
                     {
                         component.SetDefault();
                     }
+                    catch (Exception ex)
+                    {
+                        rejected.Add(ex.Message);
+                    }
                 }
+            }
+            if (rejected.Count > 0)
+            {
+                ShowMessage(AppData.Instance.MultiLang.GetStringByID("settingsSetToDefault") + Environment.NewLine + string.Join(Environment.NewLine, rejected));
             }
         }
 
@@ -622,10 +632,15 @@ namespace LanreTra.UserData
         }
 
         /// <summary>
-        /// Gives the components that ask for it their real-time update.
+        /// Gives the components that ask for it their real-time update, unless a job started since
+        /// the poll saw the state idle (the V2 log panel sets the state and would end that job's).
         /// </summary>
         private void RealTimeSettingsUpdate()
         {
+            if (_currentState != SessionState.idle)
+            {
+                return;
+            }
             foreach (ControllerSettingValue value in _settings.Values)
             {
                 if ((value.Component != null) && value.Component.RealTimeUpdate())
