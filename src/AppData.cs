@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 using LanreTra.ProductData;
 using LanreTra.SettingComponents;
@@ -372,7 +371,7 @@ namespace LanreTra
         }
 
         /// <summary>
-        /// Hex text (two digits per byte) of an encoded image (PNG, JPEG, ...) to a frozen image.
+        /// Hex text (two digits per byte) of an encoded image (PNG, JPEG, ...) to an image.
         /// "" or null gives null, which shows nothing.
         /// </summary>
         public static ImageSource GetImage(string hex)
@@ -381,18 +380,9 @@ namespace LanreTra
             {
                 return null;
             }
-            byte[] data = new byte[hex.Length / 2];
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
-            }
-            BitmapImage image = new BitmapImage();
-            image.BeginInit();
-            image.CacheOption = BitmapCacheOption.OnLoad;
-            image.StreamSource = new MemoryStream(data);
-            image.EndInit();
-            image.Freeze();
-            return image;
+            // CL_Language holds the hex decoding and the image loading (its flags are such images).
+            CL_Language language = Instance.CurrentLanguage;
+            return language.ByteToImage(language.StringToByteArray(hex));
         }
 
         /// <summary>

@@ -984,29 +984,38 @@ namespace LanreTra.UserData
         /// <param name="records">The firmware, de-scrambled</param>
         public bool SendFirmware(List<HexRecord> records)
         {
+            return SendExpectingAck(new Packet(PacketTypes.ERASE_FLASH))
+                && SendRecords(records, PacketTypes.PROGRAM_FLASH, PacketTypes.PROGRAM_FL_REPORT)
+                && SendExpectingAck(new Packet(PacketTypes.RESET));
+        }
+
+        /// <summary>
+        /// Sends every data record as packets of type programType, each answered by replyType (a
+        /// PROGRAM_FL_REPORT for the packet's own address), moving the header's progress bar
+        /// (0-100) when there is one. False at the first missing or wrong reply.
+        /// </summary>
+        private bool SendRecords(List<HexRecord> records, PacketTypes programType, PacketTypes replyType)
+        {
             List<Packet> packets = new List<Packet>();
             foreach (HexRecord record in records)
             {
                 if (record.Type == 0)
                 {
-                    packets.AddRange(record.GeneratePackets(PacketTypes.PROGRAM_FLASH));
+                    packets.AddRange(record.GeneratePackets(programType));
                 }
             }
 
-            if (!SendExpectingAck(new Packet(PacketTypes.ERASE_FLASH)))
-            {
-                return false;
-            }
             for (int i = 0; i < packets.Count; i++)
             {
                 Packet reply = _commDevice.WritePacketWithResponse(packets[i], Retries, Delay, Timeout);
-                if ((reply == null) || (reply.PacketType != PacketTypes.PROGRAM_FL_REPORT) || (reply.DestAddr != packets[i].DestAddr))
+                if ((reply == null) || (reply.PacketType != replyType)
+                    || ((replyType == PacketTypes.PROGRAM_FL_REPORT) && (reply.DestAddr != packets[i].DestAddr)))
                 {
                     return false;
                 }
                 SetProgress((i + 1) * 100 / packets.Count);
             }
-            return SendExpectingAck(new Packet(PacketTypes.RESET));
+            return true;
         }
 
         /// <summary>
@@ -1060,28 +1069,10 @@ namespace LanreTra.UserData
         /// <param name="records">The link firmware, de-scrambled</param>
         public bool SendLinkFirmware(List<HexRecord> records)
         {
-            List<Packet> packets = new List<Packet>();
-            foreach (HexRecord record in records)
-            {
-                if (record.Type == 0)
-                {
-                    packets.AddRange(record.GeneratePackets(PacketTypes.USB_PROGRAM_FLASH));
-                }
-            }
-
-            if (!SendExpectingAck(new Packet(PacketTypes.USB_ERASE_FLASH)))
-            {
-                return false;
-            }
-            for (int i = 0; i < packets.Count; i++)
-            {
-                if (!SendExpectingAck(packets[i]))
-                {
-                    return false;
-                }
-                SetProgress((i + 1) * 100 / packets.Count);
-            }
-            return SendExpectingAck(new Packet(PacketTypes.USB_INSTALL_FLASH)) && SendExpectingAck(new Packet(PacketTypes.USB_RESET_PROCESSOR));
+            return SendExpectingAck(new Packet(PacketTypes.USB_ERASE_FLASH))
+                && SendRecords(records, PacketTypes.USB_PROGRAM_FLASH, PacketTypes.ACK)
+                && SendExpectingAck(new Packet(PacketTypes.USB_INSTALL_FLASH))
+                && SendExpectingAck(new Packet(PacketTypes.USB_RESET_PROCESSOR));
         }
 
         /// <summary>
