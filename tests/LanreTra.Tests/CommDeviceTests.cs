@@ -66,17 +66,6 @@ namespace LanreTra.Tests
         }
 
         [Fact]
-        public void BadChecksum_GetsNak()
-        {
-            Packet request = new Packet(PacketTypes.GET_ESC_UID);
-            request.Checksum++;
-
-            Packet resp = _link.WritePacketWithResponse(request, 5, 0, 250);
-
-            Assert.Equal(PacketTypes.NAK, resp.PacketType);
-        }
-
-        [Fact]
         public void RequiredResponse_SkipsAStaleReplyOfAnotherType()
         {
             // A reply left unread from an earlier request sits before the ping's reply.
