@@ -576,13 +576,15 @@ namespace LanreTra.UserData
 
         /// <summary>
         /// Builds a component for every setting the factory has one for, in Index order, and gives
-        /// it the ESC's area bytes (or its defaults in demo mode). A required setting whose bytes
-        /// differ from its default is set to the default. A component that rejects the ESC's
-        /// bytes has already selected its default; the user is told which ones did.
+        /// it the ESC's area bytes (or its defaults in demo mode). When a required setting's bytes
+        /// differ from its default, the ESC's settings do not fit this layout: every component is
+        /// set to its default and the user is told. A component that rejects the ESC's bytes has
+        /// already selected its default; the user is told which ones did.
         /// </summary>
         private void BuildComponents()
         {
             _uiAttached = true;
+            bool resetToDefaults = false;
             List<string> rejected = new List<string>();
             foreach (ControllerSettingValue value in _settings.Values.OrderBy(v => v.Base.Index))
             {
@@ -604,7 +606,7 @@ namespace LanreTra.UserData
                     }
                     catch (ResetToDefaultsException)
                     {
-                        component.SetDefault();
+                        resetToDefaults = true;
                     }
                     catch (Exception ex)
                     {
@@ -612,7 +614,15 @@ namespace LanreTra.UserData
                     }
                 }
             }
-            if (rejected.Count > 0)
+            if (resetToDefaults)
+            {
+                foreach (ControllerSettingValue value in _settings.Values.Where(v => v.Component != null))
+                {
+                    value.Component.SetDefault();
+                }
+                ShowMessage(AppData.Instance.MultiLang.GetStringByID("settingsResetToDefaults"));
+            }
+            else if (rejected.Count > 0)
             {
                 ShowMessage(AppData.Instance.MultiLang.GetStringByID("settingsSetToDefault") + Environment.NewLine + string.Join(Environment.NewLine, rejected));
             }
@@ -627,6 +637,7 @@ namespace LanreTra.UserData
             if (AppData.Instance.Current == this)
             {
                 AppData.Instance.SetDisplay(this);
+                AppData.Instance.Main.ClickSession(Header);
             }
             _header?.Update();
         }

@@ -68,10 +68,16 @@ namespace USBExpress
         }
 
         /// <summary>
-        /// The attached devices.
+        /// The attached devices: none while the environment variable
+        /// USBEXPRESS_SIMULATED_DEVICES is "0" (the program starts with no link, so its demo mode
+        /// can be reached), else the one simulated ESC.
         /// </summary>
         public static UsbDevice[] GetDevices()
         {
+            if (System.Environment.GetEnvironmentVariable("USBEXPRESS_SIMULATED_DEVICES") == "0")
+            {
+                return new UsbDevice[0];
+            }
             return (UsbDevice[])_devices.Clone();
         }
     }

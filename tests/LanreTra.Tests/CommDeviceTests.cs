@@ -109,6 +109,23 @@ namespace LanreTra.Tests
             Assert.Empty(scanner.Scan());
         }
 
+        [Fact]
+        public void Scan_FindsNoLinkWhileTheStandInHasNoneAttached()
+        {
+            new AppData(Path.Combine(AppContext.BaseDirectory, "Data"));
+            Environment.SetEnvironmentVariable("USBEXPRESS_SIMULATED_DEVICES", "0");
+            try
+            {
+                Assert.Empty(new DeviceScanner().Scan());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USBEXPRESS_SIMULATED_DEVICES", null);
+            }
+
+            Assert.Single(new DeviceScanner().Scan());
+        }
+
         /// <summary>
         /// The real USB link, with a way to send a packet without reading its reply.
         /// </summary>
