@@ -125,7 +125,7 @@ namespace LanreTra
                     // Example: 212 gives (212 - 32) / 1.8 = 100.
                     case GraphTemperature.celsius: TempData[i] = (session.Points[i].Temperature - 32) / 1.8; break;
                     case GraphTemperature.kelvin: TempData[i] = ((session.Points[i].Temperature - 32) / 1.8) + 273; break;
-                    case GraphTemperature.rankine: TempData[i] = session.Points[i].Temperature + 491.67; break;
+                    case GraphTemperature.rankine: TempData[i] = session.Points[i].Temperature + 459.67; break;
                     default: TempData[i] = session.Points[i].Temperature; break;
                 }
 
@@ -146,7 +146,7 @@ namespace LanreTra
                 {
                     case GraphTemperature.celsius: MotorTempData[i] = (session.Points[i].MotorTemperature - 32) / 1.8; break;
                     case GraphTemperature.kelvin: MotorTempData[i] = ((session.Points[i].MotorTemperature - 32) / 1.8) + 273; break;
-                    case GraphTemperature.rankine: MotorTempData[i] = session.Points[i].MotorTemperature + 491.67; break;
+                    case GraphTemperature.rankine: MotorTempData[i] = session.Points[i].MotorTemperature + 459.67; break;
                     default: MotorTempData[i] = session.Points[i].MotorTemperature; break;
                 }
 

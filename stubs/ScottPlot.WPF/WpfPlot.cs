@@ -18,9 +18,9 @@ namespace ScottPlot
 {
     /// <summary>
     /// Shows a Plot: Refresh draws the plot at the element's size and shows the bitmap in an
-    /// Image; a change of size draws it again. Mouse events are the element's own routed events,
-    /// and GetMouseCoordinates reads the mouse through the scale of the shown drawing. The
-    /// stand-in has no panning or zooming of its own.
+    /// Image; a change of size or a mouse button released over it draws it again. Mouse events
+    /// are the element's own routed events, and GetMouseCoordinates reads the mouse through the
+    /// scale of the shown drawing. The stand-in has no panning or zooming of its own.
     /// </summary>
     public class WpfPlot : UserControl
     {
@@ -42,6 +42,7 @@ namespace ScottPlot
             Content = _image;
             Background = Brushes.Transparent;
             SizeChanged += (sender, e) => Refresh();
+            MouseUp += (sender, e) => Refresh();
         }
 
         /// <summary>

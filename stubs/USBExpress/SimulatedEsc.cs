@@ -110,11 +110,46 @@ namespace USBExpress
         private bool _isOpen;
 
         /// <summary>
-        /// Creates the ESC in its default state.
+        /// Creates the ESC in its default state with a recorded log (RecordLog).
         /// </summary>
         public SimulatedEsc()
         {
             Reset();
+            RecordLog();
+        }
+
+        /// <summary>
+        /// Records two short log sessions, as a flight would leave them. The raw values are in
+        /// the units that the catalogue's log factors read: voltage in 0.01 V (VOLTAGE_FACTOR
+        /// 100), current in 1 A above the calibration's offset byte (CURRENT_FACTOR 10000, or 1
+        /// for the V2 log panel, which does not divide it), BEC voltage in 1/19 V
+        /// (BEC_VOLTAGE_FACTOR 526), throttle in µs. Session 1 logs voltage and current every
+        /// 0.1 s (divisor 20); session 2 adds throttle and BEC voltage every 0.2 s (divisor 40).
+        /// </summary>
+        private void RecordLog()
+        {
+            uint start = (uint)(new DateTime(2026, 6, 1, 10, 0, 0) - new DateTime(2000, 1, 1)).TotalSeconds;
+            int offset = (int)(_calibration & 0xFF);
+
+            ushort[][] first = new ushort[40][];
+            for (int i = 0; i < first.Length; i++)
+            {
+                double volts = 16.8 - 0.02 * i;
+                double amps = 5 + i;
+                first[i] = new[] { (ushort)Math.Round(volts * 100), (ushort)(offset + amps) };
+            }
+            AddLogSession(1, start, 20, 0x0005, first);
+
+            ushort[][] second = new ushort[30][];
+            for (int i = 0; i < second.Length; i++)
+            {
+                double volts = 16.4 - 0.03 * i;
+                double amps = 2 + 2 * i;
+                double throttleMicros = 1100 + 25 * i;
+                double becVolts = 5.0 - 0.005 * i;
+                second[i] = new[] { (ushort)Math.Round(volts * 100), (ushort)(offset + amps), (ushort)throttleMicros, (ushort)Math.Round(becVolts * 19) };
+            }
+            AddLogSession(2, start + 900, 40, 0x0215, second);
         }
 
         /// <summary>

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using LanreTra;
 using LanreTra.ProductData;
+using LanreTra.SettingComponents;
 using LanreTra.UserData;
 using USBExpress;
 using Xunit;
@@ -130,6 +132,45 @@ namespace LanreTra.Tests
             _esc.Silent = true;
             Assert.Null(session.QueryLoggedData(8));
             Assert.Throws<CommException>(() => session.EraseLoggedData());
+        }
+
+        [Fact]
+        public void RecordedLog_AFreshEscsTwoSessionsReadAsPlausibleUnitsThroughBothLogPanelsFactors()
+        {
+            // A device as the program first finds it; the shared one is reset by the other tests.
+            UsbDevice fresh = (UsbDevice)Activator.CreateInstance(typeof(UsbDevice), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { "SIM-ESC-1" }, null);
+            UsbCommDevice link = new UsbCommDevice(fresh);
+            link.Open();
+            Session session = new Session(link);
+            Func<SettingComponentType, string, double> option = (type, name) => session.CurrentFirmwareVersion.Settings.Values
+                .Single(s => s.ComponentType == type).Options.Single(o => o.Title.GetEnText() == name).Value;
+            SettingComponentType v1 = SettingComponentType.LoggingDataOpperations;
+            SettingComponentType v2 = SettingComponentType.LoggingDataOpperationsV2;
+
+            // The first log panel reads all log memory and divides every factor by 10000.
+            List<Datalog_Session> whole = Datalog_Session.ParseMultiSessionData(session.QueryLoggedData(link.GetLoggedDataLength()), link.GetLoggerCurrentCalibration(),
+                option(v1, "CURRENT_FACTOR") / 10000, option(v1, "VOLTAGE_FACTOR") / 10000, option(v1, "BEC_VOLTAGE_FACTOR") / 10000, Datalog_Session.TemperatureType.NTC, 10200);
+            // The V2 panel lists the sessions and takes CURRENT_FACTOR as it stands.
+            List<Datalog_Session.Datalog_Session_Header> headers = new List<Datalog_Session.Datalog_Session_Header>();
+            for (int i = 1; i <= link.QueryNumDataLogSessions(); i++)
+            {
+                Packet info = link.QueryLogSessionInfo(i);
+                headers.Add(new Datalog_Session.Datalog_Session_Header(i, info.GetBodyShort(0, true), info.GetBodyInt(2, true), info.GetBodyByte(6), info.GetBodyByte(7)) { IsChecked = true });
+            }
+            List<Datalog_Session> chosen = session.QueryLoggedData(headers, option(v2, "CURRENT_FACTOR"), option(v2, "VOLTAGE_FACTOR") / 10000,
+                option(v2, "BEC_VOLTAGE_FACTOR") / 10000, Datalog_Session.TemperatureType.NTC, 10200);
+
+            Assert.Equal(new[] { 1, 2 }, whole.Select(s => s.SessionId));
+            Assert.Equal(new[] { 0.1, 0.2 }, whole.Select(s => s.SampleTime));
+            foreach (Datalog_Session log in whole)
+            {
+                Assert.All(log.Points, p => Assert.InRange(p.Voltage, 14.0, 17.0));
+                Assert.All(log.Points, p => Assert.InRange(p.Current, 1.0, 100.0));
+                Assert.True(log.Points.First().Voltage > log.Points.Last().Voltage && log.Points.First().Current < log.Points.Last().Current);
+            }
+            Assert.All(whole[1].Points, p => Assert.InRange(p.BecVoltage, 4.8, 5.2));
+            Assert.All(whole[1].Points, p => Assert.InRange(p.Throttle, 1.0, 2.0));
+            Assert.Equal(whole.SelectMany(s => s.Points).Select(p => (p.Voltage, p.Current, p.BecVoltage)), chosen.SelectMany(s => s.Points).Select(p => (p.Voltage, p.Current, p.BecVoltage)));
         }
     }
 }
