@@ -428,7 +428,7 @@ namespace LanreTra
         /// <summary>
         /// Reads an App.config appSetting. Kept out of line (never inlined) so that
         /// System.Configuration is loaded only when a setting is read, not when SignUpUrl is
-        /// merely set (tests on .NET 10 set it and have no System.Configuration).
+        /// merely set.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string ReadAppSetting(string key)

@@ -77,13 +77,13 @@ namespace LanreTra
 
         //**************************************************************
         /// <summary>
-        /// One pass. Each link kind is looked up on its own, and a kind whose lookup fails (the
-        /// HID and CDC lookups do on Linux) is left out: its sessions are neither ended nor
-        /// added. A new link is opened and gets a session only if it answers the validity probe;
-        /// one that does not is not probed again until it is attached anew.
-        /// A session whose link went away is removed (RemoveDisplay stops it and closes the link).
-        /// Touches no WPF type (MainWindow included): the new sessions are returned, and the
-        /// timer's tick shows and starts them.
+        /// One pass. Each link kind is looked up on its own, and a kind whose lookup fails is left
+        /// out: its sessions are neither ended nor added. A new link is opened and gets a session
+        /// only if it answers the validity probe; one that does not is not probed again until it
+        /// is attached anew.
+        /// A session whose link went away is removed (RemoveDisplay stops it, closes the link and
+        /// updates the main window). The new sessions are returned, and the timer's tick shows
+        /// and starts them.
         /// </summary>
         /// <returns>The sessions opened in this pass</returns>
         public List<Session> Scan()

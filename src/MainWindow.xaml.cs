@@ -290,15 +290,12 @@ namespace LanreTra
         }
 
         /// <summary>
-        /// Every version of the current session's controller, with the version it runs.
+        /// Every version of the current session's controller.
         /// </summary>
         private void MiHistory_Click(object sender, RoutedEventArgs e)
         {
             Session current = AppData.Instance.Current;
-            UserController controller = new UserController(current.Controller)
-            {
-                CurrentFirmwareVersion = current.CurrentFirmwareVersion
-            };
+            UserController controller = new UserController(current.Controller);
             AddWindow("history", new RevisionLogDisplay(controller, true), false);
         }
 

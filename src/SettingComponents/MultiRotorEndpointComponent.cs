@@ -7,9 +7,8 @@ using System.Windows.Controls;
 namespace LanreTra.SettingComponents
 {
     /// <summary>
-    /// Hands every setting operation to the MultiRotorEndpoint panel. The panel decides for itself
-    /// about real-time updates, memory updates, data and printing.
-    /// Wraps a MultiRotorEndpoint control and forwards every SettingComponent call to it.
+    /// Wraps a MultiRotorEndpoint panel and forwards every SettingComponent call to it. The panel
+    /// decides for itself about real-time updates, memory updates, data and printing.
     /// </summary>
     public class MultiRotorEndpointComponent : SettingComponent
     {
@@ -46,10 +45,9 @@ namespace LanreTra.SettingComponents
         public override void StoreSetting(Props settings) { (_control as MultiRotorEndpoint)?.StoreSetting(settings); }
         public override string GetDisabledSettingKeyList() { return ""; }
         /// <summary>
-        /// If the control is not a MultiRotorEndpoint, no update is reported, for both real-time
-        /// and memory updates.
-        /// Always false here because the control never asks for real-time updates. Endpoints travel
-        /// in the memory block returned by GetData.
+        /// Always false: the panel never asks for real-time updates, as its endpoints travel in the
+        /// memory block that GetData returns (and a control that is not a MultiRotorEndpoint
+        /// reports no update, real-time or memory).
         /// </summary>
         public override bool RealTimeUpdate() { return (_control as MultiRotorEndpoint)?.RealTimeUpdate() ?? false; }
         public override bool MemoryUpdate() { return (_control as MultiRotorEndpoint)?.MemoryUpdate() ?? false; }

@@ -1,7 +1,7 @@
 // Stand-in for the hardware behind UsbDevice.Stream of the vendor's USB bulk-transfer .NET wrapper
 // (namespace USBExpress): a USB link with an ESC behind it. It is no model of a real device: it keeps
 // the state the packet protocol reads and writes, and answers each 13-byte request with one reply
-// computed from that state, per the protocol table of the team contract. It does not reference the
+// computed from that state, as the program's requests expect it. It does not reference the
 // LanreTra project, so the packet type codes are repeated here.
 using System;
 using System.Collections.Generic;

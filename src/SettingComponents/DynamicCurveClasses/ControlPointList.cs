@@ -57,9 +57,8 @@ namespace LanreTra.SettingComponents.DynamicCurveClasses
         };
 
         /// <summary>
-        /// The interpolation ComboBox whose item SetInterpolation selects, or null. Kept as object
-        /// so that the list loads and runs where WPF is absent (tests); only
-        /// SelectInterpolationItem casts it.
+        /// The interpolation ComboBox whose item SetInterpolation selects, or null (a list made
+        /// without one). Kept as object; only SelectInterpolationItem casts it.
         /// </summary>
         private readonly object _interpolationCombo;
 
