@@ -616,7 +616,7 @@ namespace LanreTra.UserData
             }
             if (resetToDefaults)
             {
-                foreach (ControllerSettingValue value in _settings.Values.Where(v => v.Component != null))
+                foreach (ControllerSettingValue value in _settings.Values.Where(v => v.Component != null).OrderBy(v => v.Base.Index))
                 {
                     value.Component.SetDefault();
                 }
