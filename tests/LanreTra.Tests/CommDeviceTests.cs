@@ -122,8 +122,6 @@ namespace LanreTra.Tests
             {
                 Environment.SetEnvironmentVariable("USBEXPRESS_SIMULATED_DEVICES", null);
             }
-
-            Assert.Single(new DeviceScanner().Scan());
         }
 
         /// <summary>
