@@ -130,7 +130,7 @@ namespace LanreTra.SettingComponents
             {
                 // The label text is parsed rather than recomputed. A value that fails to parse
                 // lands in the catch and is shown red.
-                double chargedPack = Convert.ToDouble(lblChargedPack.Content, System.Globalization.CultureInfo.InvariantCulture);
+                double chargedPack = Convert.ToDouble(lblChargedPack.Content);
                 // Both limits are inclusive. With the default 6.0 minimum, 2 cells × 3.0 V = 6.0
                 // stays blue, while 2 × 2.9 = 5.8 is red.
                 if (chargedPack > _maxVoltage || chargedPack < _minVoltage)
@@ -160,7 +160,7 @@ namespace LanreTra.SettingComponents
 
             try
             {
-                double nominalPack = Convert.ToDouble(lblNominalPack.Content, System.Globalization.CultureInfo.InvariantCulture);
+                double nominalPack = Convert.ToDouble(lblNominalPack.Content);
                 if (nominalPack > _maxVoltage || nominalPack < _minVoltage)
                 {
                     lblNominalPack.Foreground = Brushes.Red;
@@ -186,7 +186,7 @@ namespace LanreTra.SettingComponents
 
             try
             {
-                double dischargedPack = Convert.ToDouble(lblDischargedPack.Content, System.Globalization.CultureInfo.InvariantCulture);
+                double dischargedPack = Convert.ToDouble(lblDischargedPack.Content);
                 if (dischargedPack > _maxVoltage || dischargedPack < _minVoltage)
                 {
                     lblDischargedPack.Foreground = Brushes.Red;
@@ -214,17 +214,6 @@ namespace LanreTra.SettingComponents
         // Handles number of cells change
         private void NudNumberOfCells_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            // Before a type is chosen, only the count is stored and the pack labels are left as
-            // they are.
-            if (_currentBatteryType != null) // Only update if a battery type is selected
-            {
-                lblChargedPack.Content = (NumberOfCells * ChargedCellVoltage).ToString();
-                lblNominalPack.Content = (NumberOfCells * NominalCellVoltage).ToString();
-                lblDischargedPack.Content = (NumberOfCells * DischargedCellVoltage).ToString();
-
-                CheckForErrors(); // Check for voltage errors
-            }
-
             try
             {
                 // Value is int?. When the spinner is cleared, .Value throws and the count falls
@@ -235,6 +224,17 @@ namespace LanreTra.SettingComponents
             {
                 _numberOfCells = 2;
             }
+
+            // Before a type is chosen, only the count is stored and the pack labels are left as
+            // they are.
+            if (_currentBatteryType != null) // Only update if a battery type is selected
+            {
+                lblChargedPack.Content = (NumberOfCells * ChargedCellVoltage).ToString();
+                lblNominalPack.Content = (NumberOfCells * NominalCellVoltage).ToString();
+                lblDischargedPack.Content = (NumberOfCells * DischargedCellVoltage).ToString();
+
+                CheckForErrors(); // Check for voltage errors
+            }
         }
 
         // Handles charged voltage text change
@@ -244,7 +244,7 @@ namespace LanreTra.SettingComponents
             {
                 if (!_lock && _currentBatteryType != null) // Only update if not locked and type is selected
                 {
-                    _currentBatteryType.ChargedVoltage = Convert.ToDouble(tbxChargedCell.Text, System.Globalization.CultureInfo.InvariantCulture);
+                    _currentBatteryType.ChargedVoltage = Convert.ToDouble(tbxChargedCell.Text);
                     lblChargedPack.Content = (NumberOfCells * ChargedCellVoltage).ToString();
 
                     // A successful parse clears any earlier red on this box. If the resource is
@@ -275,7 +275,7 @@ namespace LanreTra.SettingComponents
             {
                 if (!_lock && _currentBatteryType != null) // Only update if not locked and type is selected
                 {
-                    _currentBatteryType.NominalVoltage = Convert.ToDouble(tbxNominalCell.Text, System.Globalization.CultureInfo.InvariantCulture);
+                    _currentBatteryType.NominalVoltage = Convert.ToDouble(tbxNominalCell.Text);
                     lblNominalPack.Content = (NumberOfCells * NominalCellVoltage).ToString();
 
                     var resource = Application.Current.Resources["textColorBrush"];
@@ -304,7 +304,7 @@ namespace LanreTra.SettingComponents
             {
                 if (!_lock && _currentBatteryType != null) // Only update if not locked and type is selected
                 {
-                    _currentBatteryType.DischargedVoltage = Convert.ToDouble(tbxDischargedCell.Text, System.Globalization.CultureInfo.InvariantCulture);
+                    _currentBatteryType.DischargedVoltage = Convert.ToDouble(tbxDischargedCell.Text);
                     lblDischargedPack.Content = (NumberOfCells * DischargedCellVoltage).ToString();
 
                     var resource = Application.Current.Resources["textColorBrush"];

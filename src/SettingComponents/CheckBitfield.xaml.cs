@@ -114,8 +114,8 @@ namespace LanreTra.SettingComponents
                 SetDefault();
                 throw new Exception("No value to set '" + _name + ".'");
             }
-            // Convert.ToInt32 throws on non-numeric text and on values outside the int range.
-            SetCheckBoxGroupValue(Convert.ToInt32(val));
+            // Convert.ToInt64 throws on non-numeric text and on values outside the long range.
+            SetCheckBoxGroupValue(Convert.ToInt64(val));
         }
 
         public void LocalizeForm()
@@ -270,6 +270,8 @@ namespace LanreTra.SettingComponents
                     }
                 }
             }
+            // What the boxes now show is the baseline the warning check compares against.
+            _previousValue = GetCheckBoxGroupValue();
             _disableWarningDialog = false;
         }
 

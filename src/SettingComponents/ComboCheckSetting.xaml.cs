@@ -121,7 +121,6 @@ namespace LanreTra.SettingComponents
                         _equalToAmount = option.Value;
                         _sternWarning = true;
                         _equalToWarning = option.HelpText;
-                        _disableWarningDialog = true;
                         break;
 
                     case "CHECKBOX_DISABLE_MASK":

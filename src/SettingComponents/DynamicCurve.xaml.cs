@@ -242,7 +242,7 @@ namespace LanreTra.SettingComponents
                 string fileName = ofd.FileName;
                 try
                 {
-                    StreamReader sr = new StreamReader(fileName);
+                    using StreamReader sr = new StreamReader(fileName);
                     // Assigning DataStr replaces the whole curve. The graph is redrawn only if
                     // that assignment does not throw.
                     _controlPoints.DataStr = sr.ReadLine();
@@ -345,6 +345,7 @@ namespace LanreTra.SettingComponents
         {
             // The default is an empty point list with linear interpolation.
             _controlPoints.Clear();
+            btnAddPoint.IsEnabled = _controlPoints.Count < _controlPoints.maxPoints;
             _controlPoints.SetInterpolation(InterpolationTypes.LINEAR);
             _graph.InvalidateVisual();
         }
@@ -654,10 +655,10 @@ namespace LanreTra.SettingComponents
         /// <param name="loc"></param>
         public void DrawGraph(Graphics g, System.Drawing.Size size, System.Drawing.Point loc, bool fillBackground)
         {
-            Pen bluePen = new Pen(new System.Drawing.SolidBrush(System.Drawing.Color.DarkGreen), 1f);
-            System.Drawing.SolidBrush blackBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
-            Pen whitePen = new Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White));
-            System.Drawing.SolidBrush blueBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
+            using Pen bluePen = new Pen(System.Drawing.Color.DarkGreen, 1f);
+            using System.Drawing.SolidBrush blackBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+            using Pen whitePen = new Pen(System.Drawing.Color.White);
+            using System.Drawing.SolidBrush blueBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
             System.Drawing.Point p1, p2;
 
             // In the report the background is outlined rather than filled, depending on the
@@ -727,6 +728,7 @@ namespace LanreTra.SettingComponents
                 // These values do not go through the mouse bounds check.
                 _controlPoints.AddMovePoint((int)((x / 100.0) * _controlPoints.Data.Length),
                                             (int)((y / 100.0) * _controlPoints.MaxValue));
+                btnAddPoint.IsEnabled = _controlPoints.Count < _controlPoints.maxPoints;
                 _graph.InvalidateVisual();
             }
         }
@@ -739,6 +741,7 @@ namespace LanreTra.SettingComponents
         private void ResetCurve_Click(object sender, RoutedEventArgs e)
         {
             _controlPoints.Clear();
+            btnAddPoint.IsEnabled = _controlPoints.Count < _controlPoints.maxPoints;
             // This resets the interpolation through SelectionChanged. If the index was already 0,
             // no event is raised.
             cbInterType.SelectedIndex = 0;

@@ -109,10 +109,10 @@ namespace LanreTra.SettingComponents
         {
             try
             {
-                // If parsing throws, Input keeps its last parsed value; the red text only marks
-                // the box.
+                // If parsing throws, Input goes back to -1, so OK refuses the box until it holds
+                // a number again.
                 Input = Convert.ToDouble(tbxInput.Text, CultureInfo.InvariantCulture);
-                if (Input > 0 && Input < 100)
+                if (Input > MinX && Input < MaxX)
                 {
                     // Same blue as the title bar (#32A5D9).
                     tbxInput.Foreground = new SolidColorBrush(Color.FromRgb(50, 165, 217));
@@ -124,6 +124,7 @@ namespace LanreTra.SettingComponents
             }
             catch (Exception)
             {
+                Input = -1;
                 tbxInput.Foreground = Brushes.Red;
             }
         }
@@ -133,7 +134,7 @@ namespace LanreTra.SettingComponents
             try
             {
                 Output = Convert.ToDouble(tbxOutput.Text, CultureInfo.InvariantCulture);
-                if (Output > 0 && Output < 100)
+                if (Output > MinY && Output < MaxY)
                 {
                     tbxOutput.Foreground = new SolidColorBrush(Color.FromRgb(50, 165, 217));
                 }
@@ -144,6 +145,7 @@ namespace LanreTra.SettingComponents
             }
             catch (Exception)
             {
+                Output = -1;
                 tbxOutput.Foreground = Brushes.Red;
             }
         }

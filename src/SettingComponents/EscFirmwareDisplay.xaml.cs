@@ -35,9 +35,9 @@ namespace LanreTra.SettingComponents {
 			}
 
 			if (_component.Session != null && _component.Session.Controller != null) {
-				// Sorted on the version text rather than its numeric value, then reversed, so the
-				// list runs from the highest text value down.
-				List<ProductData.FirmwareVersion> versions = _component.Session.Controller.GetFirmwareVersions().OrderBy(x => x.CustomerVersionNumber).ToList();
+				// Sorted on the version's number, by which the newest demo version is picked too,
+				// then reversed, so the list runs from the newest version down.
+				List<ProductData.FirmwareVersion> versions = _component.Session.Controller.GetFirmwareVersions().OrderBy(x => x.CustomerVersionNumberDouble).ToList();
 				versions.Reverse();
 				bool cleared = false;
 

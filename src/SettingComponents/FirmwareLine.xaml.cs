@@ -69,8 +69,8 @@ namespace LanreTra.SettingComponents {
 				if (RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("updateWarning"), AppData.Instance.MultiLang.GetStringByID("Warning"), RichMessageBoxButtons.YesNo, RichMessageBoxIcon.Warning) != RichDialogResult.Yes)
 					return;
 
-				// The state is set before any parsing. An exception below is only written to the
-				// console, and the state stays as set here.
+				// The state is set before any parsing. An exception below is written to the
+				// console and puts the session back to idle.
 				_session.SetCurrentState(SessionState.sendingFirmware);
 
 				FirmwareVersion current = _session.CurrentFirmwareVersion;
@@ -132,6 +132,7 @@ namespace LanreTra.SettingComponents {
 			}
 			catch (Exception ex) {
 				Console.WriteLine(ex.ToString());
+				_session.SetCurrentState(SessionState.idle);
 			}
 		}
 	}

@@ -32,6 +32,8 @@ namespace LanreTra.SettingComponents
 			int pinionMin = 6, pinionMax = 100;
 			int mainGearMin = 20, mainGearMax = 250;
 			_windowKey = windowKey;
+			_maxKV = maxKV;
+			_maxGearRatio = maxGearRatio;
 			this.InitializeComponent();
 			nudPinion.Minimum = pinionMin;
 			nudPinion.Maximum = pinionMax;
@@ -80,8 +82,6 @@ namespace LanreTra.SettingComponents
 			// no blank space is left.
 			gridRowAltMethod.Height = new GridLength(0);
 			this.Height -= 120;
-			_maxKV = maxKV;
-			_maxGearRatio = maxGearRatio;
 			Localize();
 		}
 		public void Localize()
@@ -247,12 +247,16 @@ namespace LanreTra.SettingComponents
 			try
 			{
 				_motorKv = System.Convert.ToInt32(tbxMotorKV.Text);
+				if (_motorKv > _maxKV)
+				{
+					throw new Exception();
+				}
 				tbxMotorKV.Foreground = new SolidColorBrush(Color.FromRgb(80, 165, 217));
 			}
 			catch (Exception)
 			{
-				// -1 marks text that does not parse as an integer, including empty text;
-				// BtnOk_Click refuses any negative value.
+				// -1 marks text that does not parse as an integer, including empty text, and a
+				// value above the maximum; BtnOk_Click refuses any negative value.
 				_motorKv = -1;
 				tbxMotorKV.Foreground = (Brushes.Red);
 			}

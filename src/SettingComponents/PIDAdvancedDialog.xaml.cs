@@ -37,9 +37,9 @@ namespace LanreTra.SettingComponents
         public void SetPID(long val)
         {
             _value = val;
-            tbxPGain.Text = ((_value & 0xff0000) >> 16).ToString();
-            tbxIGain.Text = ((_value & 0xff00) >> 8).ToString();
-            tbxDGain.Text = ((_value & 0xff)).ToString(); ;
+            tbxPGain.Text = ((val & 0xff0000) >> 16).ToString();
+            tbxIGain.Text = ((val & 0xff00) >> 8).ToString();
+            tbxDGain.Text = ((val & 0xff)).ToString(); ;
         }
 
         public void SetPID(string val)
@@ -70,7 +70,7 @@ namespace LanreTra.SettingComponents
 
         /// <summary>
         /// Keeps only digits after a leading "0", so empty text gives 0 and "1a2" gives 12. More
-        /// digits than an int holds throw OverflowException.
+        /// digits than an int holds give int.MaxValue.
         /// </summary>
         private long TextToLong(string t)
         {
@@ -79,7 +79,7 @@ namespace LanreTra.SettingComponents
             {
                 if (t[i] >= '0' && t[i] <= '9') nums += t[i];
             }
-            return int.Parse(nums);
+            return int.TryParse(nums, out int n) ? n : int.MaxValue;
         }
 
         private void tbxPGain_TextChanged(object sender, TextChangedEventArgs e)

@@ -281,13 +281,15 @@ namespace LanreTra.SettingComponents
                     throw new Exception("Bad Data Type");
             }
 
-            // The counter is read from one byte, so it locks the list only when it reads 0.
+            // The counter is read from one byte, so it locks the list only when it reads 0; any
+            // other count unlocks it again.
             if (_remaining <= 0)
             {
                 if (cbOptions.IsEnabled)
                   RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("Inordertochangethe") + "'" + _component.Setting.Base.Title.GetText() + "'" + AppData.Instance.MultiLang.GetStringByID("reDLsoftware"), AppData.Instance.MultiLang.GetStringByID("SoftwareUpdateRequired"));
                 cbOptions.IsEnabled = false;
             }
+            else cbOptions.IsEnabled = true;
 
             // Selects the option matching the programmed value, or else the default, or else keeps
             // the current selection.
