@@ -234,6 +234,19 @@ namespace LanreTra.SettingComponents
             AppData.Instance.UpdateDisabledSettings();
         }
 
+        /// <summary>
+        /// Prints the title and YES or NO, as the settings file stores the box.
+        /// </summary>
+        public float PrintSetting(System.Drawing.Printing.PrintPageEventArgs e, System.Drawing.Font printFont, float x, float y, float spacing)
+        {
+            using (var boldFont = new System.Drawing.Font(printFont, System.Drawing.FontStyle.Bold))
+            {
+                e.Graphics.DrawString(_component.Setting.Base.Title.GetText(), boldFont, System.Drawing.Brushes.Black, x, y);
+            }
+            e.Graphics.DrawString(cbox.IsChecked == true ? "YES" : "NO", printFont, System.Drawing.Brushes.Black, x + SettingComponent.PRINT_VALUE_OFFSET, y);
+            return y + printFont.Size + spacing;
+        }
+
         public string GetDisabledSettingKeyList()
         {
             List<string> settingNames = new List<string>();

@@ -109,7 +109,7 @@ namespace LanreTra.SettingComponents
 
         public override float PrintSetting(System.Drawing.Printing.PrintPageEventArgs e, System.Drawing.Font printFont, float x, float y, float spacing)
         {
-            if (_control is CheatRange checkSetting)
+            if (_control is CheckSetting checkSetting)
                 return checkSetting.PrintSetting(e, printFont, x, y, spacing);
             return y;
         }
