@@ -435,7 +435,7 @@ namespace LanreTra
             {
                 // Power output is a percentage, so its axis is fixed just above 0–100.
                 min = 0;
-                max = 100.2;
+                max = 100.2 * _scale;
             }
             else if (this.NameID.Equals("Throttle"))
             {
@@ -468,10 +468,10 @@ namespace LanreTra
             }
             else if (max - min < 10)
             {
-                min = 0;
-                double avg = (max - min) / 2;
+                double avg = (max + min) / 2;
                 if (min > 0 && avg - 5 < 0)
                 {
+                    min = 0;
                     max *= 1.05;
                 }
                 else if (min == 0 && max < 5)
@@ -480,6 +480,7 @@ namespace LanreTra
                 }
                 else
                 {
+                    min = avg - 5;
                     max = avg + 5;
                 }
             }

@@ -351,6 +351,7 @@ namespace LanreTra
                         _crosshair = null;
                     }
                     _clickLock = false;
+                    miIndicator.IsEnabled = false;
                 }
                 plotGraph.Refresh();
             }
@@ -724,7 +725,7 @@ namespace LanreTra
                     }
                 } catch { }
 
-                StreamReader sr = new StreamReader(path, Encoding.ASCII);
+                using StreamReader sr = new StreamReader(path, Encoding.ASCII);
                 string notes = null;
                 string esc = null;
 
@@ -818,7 +819,7 @@ namespace LanreTra
                     }
                     try
                     {
-                        StreamWriter sw = new StreamWriter(path, false, Encoding.ASCII);
+                        using StreamWriter sw = new StreamWriter(path, false, Encoding.ASCII);
                         // All sessions are written with the notes from the dialog and the current
                         // pole count, gear ratio and Kv. Edits made through Motor and Gearing
                         // therefore end up in the file.
@@ -861,7 +862,7 @@ namespace LanreTra
             bool? result = sfd.ShowDialog();
             if (result == true)
             {
-                SaveImage(sfd.FileName, 1920, 1080);
+                SaveImage(sfd.FileName, 3840, 2160);
             }
         }
         private void mi1140p_Click(object sender, RoutedEventArgs e)
@@ -882,7 +883,7 @@ namespace LanreTra
             bool? result = sfd.ShowDialog();
             if (result == true)
             {
-                SaveImage(sfd.FileName, 3840, 2160);
+                SaveImage(sfd.FileName, 1920, 1080);
             }
         }
 
@@ -907,11 +908,12 @@ namespace LanreTra
             plotGraph.Plot.Style(dataBackground: Color.White);
 
             //then, save the image.
-            plotGraph.Plot.Render(x, y).Save(filePath, ImageFormat.Png);
+            using Bitmap bmp = plotGraph.Plot.Render(x, y);
+            bmp.Save(filePath, ImageFormat.Png);
 
             //lastly, revert the style;
-            plotGraph.Plot.Style(figureBackground: Color.FromArgb(255, 32, 35, 46));
-            plotGraph.Plot.Style(dataBackground: Color.FromArgb(255, 102, 102, 102));
+            plotGraph.Plot.Style(figureBackground: Color.FromArgb(255, 200, 200, 200));
+            plotGraph.Plot.Style(dataBackground: Color.FromArgb(255, 220, 220, 220));
         }
         private void miPrint_Click(object sender, RoutedEventArgs e)
         {
@@ -931,7 +933,8 @@ namespace LanreTra
                 // 768 units, for a sharper print. At 96 units per inch, the image plus its 24-unit
                 // offset, with the same gap on the far sides, fills 1056 x 816 units: an 11 x 8.5
                 // inch landscape page.
-                BitmapImage bmp = ToBitmapImage(plotGraph.Plot.Render(2016, 1536));
+                using Bitmap rendered = plotGraph.Plot.Render(2016, 1536);
+                BitmapImage bmp = ToBitmapImage(rendered);
 
                 DrawingVisual dv = new DrawingVisual();
 
@@ -949,8 +952,8 @@ namespace LanreTra
                 printDialog.PrintVisual(dv, "Datalog Graph");
 
                 //lastly, revert the style;
-                plotGraph.Plot.Style(figureBackground: Color.FromArgb(255, 32, 35, 46));
-                plotGraph.Plot.Style(dataBackground: Color.FromArgb(255, 102, 102, 102));
+                plotGraph.Plot.Style(figureBackground: Color.FromArgb(255, 200, 200, 200));
+                plotGraph.Plot.Style(dataBackground: Color.FromArgb(255, 220, 220, 220));
             }
         }
 
@@ -1015,7 +1018,7 @@ namespace LanreTra
 
         private void miCopyImage_Click(object sender, RoutedEventArgs e)
         {
-            var bitmap = plotGraph.Plot.Render(2550, 1440);
+            using var bitmap = plotGraph.Plot.Render(2550, 1440);
 
             Clipboard.SetImage(ToBitmapImage(bitmap));
         }
@@ -1319,11 +1322,12 @@ namespace LanreTra
             {
                 // _crosshair.X is a whole number from the click, so this removes exactly that many
                 // points and the sample under the crosshair becomes index 0. With X = 120, points
-                // 0 to 119 are removed.
-                for (int i = 0; i < _crosshair.X; i++)
+                // 0 to 119 are removed. A crosshair past the end removes every point.
+                for (int i = 0; i < _crosshair.X && _sessions[_currentSessionNumber].Points.Count > 0; i++)
                 {
                     _sessions[_currentSessionNumber].Points.RemoveAt(0);
                 }
+                _saved = false;
                 // Redrawing without kept state resets the crosshair and lock, whose position no
                 // longer matches the shortened data.
                 ShowSession(_currentSessionNumber, false);
@@ -1347,6 +1351,7 @@ namespace LanreTra
                     // into it.
                     _sessions[_currentSessionNumber].Points.RemoveAt(startPoint);
                 }
+                _saved = false;
                 ShowSession(_currentSessionNumber, false);
             }
         }

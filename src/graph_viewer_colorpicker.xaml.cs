@@ -33,11 +33,12 @@ namespace LanreTra
 
         /// <summary>
         /// With WindowStyle None there is no system title bar, so dragging this label is the only
-        /// way to move the window.
+        /// way to move the window. DragMove throws unless the left button is down.
         /// </summary>
         private void lblTitleBar_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace LanreTra.SettingComponents
     public partial class DataLogOps : UserControl
     {
         /// <summary>
-        /// Used only when neither temperature option is found.
+        /// Used only when the temperature option of the configured type is not found.
         /// </summary>
         private double _temperatureConst = 10200;
         private double _currentFactor;
@@ -69,8 +69,9 @@ namespace LanreTra.SettingComponents
         private void Setup()
         {
             // Options are applied in ascending Value order, so a later match overwrites an earlier
-            // one. NTC_PULLUP_RESISTANCE and TEMP_LINEAR_SLOPE both write _temperatureConst, so if
-            // both are present the one with the larger Value wins.
+            // one. NTC_PULLUP_RESISTANCE and TEMP_LINEAR_SLOPE are kept apart, and the one that
+            // matches TEMP_MEAS_TYPE becomes _temperatureConst.
+            double ntcPullup = _temperatureConst, linearSlope = _temperatureConst;
             foreach (ControllerSettingOption option in this._component.Setting.Base.Options.OrderBy(o => o.Value))
             {
                 string optionName = option.Title.GetEnText();
@@ -95,11 +96,11 @@ namespace LanreTra.SettingComponents
                 }
                 else if (optionName.Equals("NTC_PULLUP_RESISTANCE"))
                 {
-                    this._temperatureConst = option.Value;
+                    ntcPullup = option.Value;
                 }
                 else if (optionName.Equals("TEMP_LINEAR_SLOPE"))
                 {
-                    this._temperatureConst = option.Value / 10000.0;
+                    linearSlope = option.Value / 10000.0;
                 }
                 else if (optionName.Equals("SMART_DISPLAY"))
                 {
@@ -132,6 +133,7 @@ namespace LanreTra.SettingComponents
                     this._excessiveMotorTemperatureThreshold = option.Value;
                 }
             }
+            this._temperatureConst = this._temperatureType == Datalog_Session.TemperatureType.Linear ? linearSlope : ntcPullup;
 
             SetButtonEnabled(_component.Session.CurrentState.Equals(SessionState.idle));
 
@@ -262,7 +264,7 @@ namespace LanreTra.SettingComponents
                 else
                 {
                     // Reached while either the used length or the size is still -1.
-                    this.lblCapacity.Content += "Unknown";
+                    this.lblCapacity.Content = "Unknown";
                 }
             }
         }
@@ -287,7 +289,7 @@ namespace LanreTra.SettingComponents
                 RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("demoDatalogMessage"), AppData.Instance.MultiLang.GetStringByID("demoCaption"));
 
                 // Without a controller, the bundled sample CSV is shown instead of device data.
-                var fileStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("LanreTra.MyResources.ICESampleDataLog.csv");
+                using var fileStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("LanreTra.MyResources.ICESampleDataLog.csv");
                 string productName, firmwareVersion;
                 int numBytesPerSample;
                 double logInterval;
@@ -349,19 +351,22 @@ namespace LanreTra.SettingComponents
                         // The logger's current calibration is read after the download and passed
                         // to the parser together with the factors collected in Setup.
                         _curCal = _component.Session.CommDevice.GetLoggerCurrentCalibration();
-                        ParseDownloadedData();
                     }
+                    ParseDownloadedData();
                 }
             }
             catch (Exception ex)
             {
-                // Download failures are reported only on the console, and only in debug mode.
+                // Download failures are shown to the user, and in debug mode also on the console.
                 this._loggedData = null;
+                _component.Session.HideProgressBar();
                 if (AppData.Instance.DebugMode)
                 {
                     Console.WriteLine("DEBUG - Error Downloading Logged Data:\n" + ex.ToString());
                     Console.Out.Flush();
                 }
+                RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("dowloadLogErr"), AppData.Instance.MultiLang.GetStringByID("CommErr"),
+                    RichMessageBoxButtons.OK, RichMessageBoxIcon.Error);
             }
         }
 

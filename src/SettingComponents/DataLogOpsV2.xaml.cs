@@ -49,8 +49,9 @@ namespace LanreTra.SettingComponents
         private void Setup()
         {
             // Options are applied in ascending Value order, so a later title overwrites an earlier
-            // one. NTC_PULLUP_RESISTANCE and TEMP_LINEAR_SLOPE both set _temperatureConst, and
-            // whichever has the larger Value wins.
+            // one. NTC_PULLUP_RESISTANCE and TEMP_LINEAR_SLOPE are kept apart, and the one that
+            // matches TEMP_MEAS_TYPE becomes _temperatureConst.
+            double ntcPullup = _temperatureConst, linearSlope = _temperatureConst;
             foreach (ControllerSettingOption withfactor in _component.Setting.Base.Options.OrderBy(o => o.Value))
             {
                 string title = withfactor.Title.GetEnText();
@@ -63,9 +64,9 @@ namespace LanreTra.SettingComponents
                 else if (title.Equals("TEMP_MEAS_TYPE"))
                     _temperatureType = (TemperatureType)((int)withfactor.Value);
                 else if (title.Equals("NTC_PULLUP_RESISTANCE"))
-                    _temperatureConst = withfactor.Value;
+                    ntcPullup = withfactor.Value;
                 else if (title.Equals("TEMP_LINEAR_SLOPE"))
-                    _temperatureConst = withfactor.Value / 10000.0;
+                    linearSlope = withfactor.Value / 10000.0;
                 else if (title.Equals("EXCESSIVE_VOLTAGE"))
                     _excessiveVoltageThreshold = withfactor.Value;
                 else if (title.Equals("EXCESSIVE_RIPPLE"))
@@ -79,6 +80,7 @@ namespace LanreTra.SettingComponents
                 else if (title.Equals("EXCESSIVE_MOTOR_TEMP"))
                     _excessiveMotorTemperatureThreshold = withfactor.Value;
             }
+            _temperatureConst = _temperatureType == TemperatureType.Linear ? linearSlope : ntcPullup;
 
             grdHelp.Children.Add(new HelpControl(_component.Setting));
         }
