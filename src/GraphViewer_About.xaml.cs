@@ -28,7 +28,8 @@ namespace LanreTra
         private void lblTitleBar_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // WindowStyle None removes the system title bar, so dragging is done here.
-            this.DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                this.DragMove();
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)

@@ -75,7 +75,8 @@ namespace LanreTra.SettingComponents
         /// </summary>
         private void lblTitleBar_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
         /// <summary>
