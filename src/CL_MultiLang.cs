@@ -123,7 +123,7 @@ namespace LanreTra
         {
             if (_entriesWithId.ContainsKey(id))
             {
-                return _entriesWithId[id].GetText();
+                return _entriesWithId[id].GetEnText();
             }
             else
             {

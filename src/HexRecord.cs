@@ -219,7 +219,7 @@ namespace LanreTra
         {
             // Each record always carries 8 data bytes, and a short tail is padded with zeros. For
             // 20 source bytes this gives 3 records.
-            int numRecords = (src.Length + 8) / 8;
+            int numRecords = (src.Length + 7) / 8;
             for (int i = 0; i < numRecords; i++)
             {
                 byte[] arr = new byte[8];

@@ -164,7 +164,7 @@ namespace LanreTra
                     }
                     else
                     {
-                        line.Append("\"" + value.Name + "\":");
+                        line.Append(JsonConvert.ToString(value.Name) + ":");
                     }
                     NumAppends++;
                     line.Append(newLine());
@@ -183,9 +183,9 @@ namespace LanreTra
                 {
                     if (value.Array)
                     {
-                        // Non-array items inside an array are written as their trimmed Value in
-                        // quotes only. Their names, DataType and any children are left out.
-                        if (value.SubValues[i].Array)
+                        // Scalar items inside an array are written as their trimmed Value in quotes
+                        // only. Their names and DataType are left out.
+                        if (value.SubValues[i].SubValues.Count > 0)
                         {
                             getLineSB(value.SubValues[i], indentLevel + 1, (i == value.SubValues.Count - 1), line);
                         }
@@ -193,7 +193,7 @@ namespace LanreTra
                         {
                             line.Append(Indent(indentLevel + 1));
                             NumAppends++;
-                            line.Append("\"" + value.SubValues[i].Value.Trim() + "\"");
+                            line.Append(JsonConvert.ToString(value.SubValues[i].Value.Trim()));
                             NumAppends++;
                             if (i < value.SubValues.Count - 1)
                             {
@@ -230,7 +230,7 @@ namespace LanreTra
             {
                 line.Append(Indent(indentLevel));
                 NumAppends++;
-                line.Append("\"" + value.Name + "\":");
+                line.Append(JsonConvert.ToString(value.Name) + ":");
                 NumAppends++;
                 try
                 {
@@ -239,7 +239,7 @@ namespace LanreTra
                     // string instead.
                     if (value.DataType == DataTypes.NUM)
                     {
-                        line.Append(Convert.ToDouble(value.Value, CultureInfo.InvariantCulture).ToString());
+                        line.Append(Convert.ToDouble(value.Value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
                         NumAppends++;
                     }
                     else if (value.DataType == DataTypes.BOOL)
@@ -251,13 +251,13 @@ namespace LanreTra
                     }
                     else
                     {
-                        line.Append("\"" + value.Value + "\"");
+                        line.Append(JsonConvert.ToString(value.Value));
                         NumAppends++;
                     }
                 }
                 catch (Exception e)
                 {
-                    line.Append("\"" + value.Value + "\"");
+                    line.Append(JsonConvert.ToString(value.Value));
                     NumAppends++;
                 }
                 if (!lastItem)
@@ -322,8 +322,8 @@ namespace LanreTra
 
         /// <summary>
         /// Builds the tree from Newtonsoft tokens. Every scalar is stored as a string Value with
-        /// DataType STR, and Array is never set on nodes read here. Errors are written to the
-        /// console, and whatever was built so far is returned, which may be null.
+        /// DataType STR, and Array is set on nodes read from arrays. Errors are written to the
+        /// console and give null, as does text that ends before the root is closed.
         /// </summary>
         public static JsonValue ReadStringToJsonValue(string json)
         {
@@ -371,6 +371,7 @@ namespace LanreTra
                                     {
                                         JsonValue newObj = new JsonValue();
                                         newObj.Name = name;
+                                        newObj.Array = jr.TokenType == JsonToken.StartArray;
                                         name = "";
                                         if (cur == null)
                                         {
@@ -401,8 +402,9 @@ namespace LanreTra
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                return null;
             }
-            return output;
+            return cur == null ? output : null;
         }
     }
 }

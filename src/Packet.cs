@@ -200,9 +200,9 @@ namespace LanreTra
             }
             set
             {
-                // Writes value.Length bytes from byte 5, and body bytes past that keep their
-                // previous content.
-                for(int i = 0; i < value.Length; i++)
+                // Writes value.Length bytes from byte 5, up to the end of the array, and body bytes
+                // past that keep their previous content.
+                for(int i = 0; i < value.Length && i + 5 < _data.Length; i++)
                 {
                     _data[i + 5] = value[i];
                 }

@@ -65,7 +65,7 @@ namespace LanreTra
                     rtbHistory.Document.Blocks.Clear();
                     this.tbTitle.Text = _version.CustomerVersionNumber + ":";
                     this.tbTitle.FontWeight = System.Windows.FontWeights.Bold;
-                    this.rtbHistory.Document.Blocks.Add(new Paragraph(new Run(_version.Revision.Text.GetText())));
+                    this.rtbHistory.Document.Blocks.Add(new Paragraph(new Run(_version.Revision?.Text?.GetText() ?? "No Logged Changes")));
                 }
             }
             else if (_controller != null)
@@ -103,7 +103,7 @@ namespace LanreTra
                 {
                     p.Inlines.Add(new Run(Environment.NewLine + "Released: " + fv.ReleaseDate));
                 }
-                if (fv.Revision == null)
+                if (fv.Revision?.Text == null)
                 {
                     p.Inlines.Add(new Run(Environment.NewLine + "No Logged Changes"));
                 }

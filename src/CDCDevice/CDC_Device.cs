@@ -51,7 +51,7 @@ namespace CDCDevice {
             var regex = new Regex(string.Format("^VID_{0}.PID_{1}", VID, PID), RegexOptions.IgnoreCase);
 
             List<ComPort> prtList = new List<ComPort>();
-            var usbStorKey = Registry.LocalMachine.OpenSubKey(
+            using var usbStorKey = Registry.LocalMachine.OpenSubKey(
                 @"SYSTEM\CurrentControlSet\Enum"
             );
 
@@ -63,22 +63,22 @@ namespace CDCDevice {
             foreach(var class_name in usbStorKey.GetSubKeyNames()) {
 
 
-                RegistryKey device_key = usbStorKey.OpenSubKey(class_name);
+                using RegistryKey device_key = usbStorKey.OpenSubKey(class_name);
 
                 foreach (var device in device_key.GetSubKeyNames()) {
                     // USB\VID_04d8&PID_0001\5&992b71e&0&3
                     if (!regex.Match(device).Success)
                         continue;
 
-                    RegistryKey subdevice_key = device_key.OpenSubKey(device);
+                    using RegistryKey subdevice_key = device_key.OpenSubKey(device);
                     foreach(var sub_device in subdevice_key.GetSubKeyNames()) {
-                        RegistryKey vidpid_key = subdevice_key.OpenSubKey(sub_device);
+                        using RegistryKey vidpid_key = subdevice_key.OpenSubKey(sub_device);
                         var location = (string) vidpid_key.GetValue("LocationInformation");
 
-                        RegistryKey device_parm_key = vidpid_key.OpenSubKey("Device Parameters");
+                        using RegistryKey device_parm_key = vidpid_key.OpenSubKey("Device Parameters");
 
-                        // Get the port name such as COM3
-                        string port_name = (string)device_parm_key.GetValue("PortName");
+                        // Get the port name such as COM3; a key without Device Parameters has none
+                        string port_name = (string)device_parm_key?.GetValue("PortName");
 
                         // Check it's actually connected and then store
                         // the port's containing USB device serial number
@@ -87,8 +87,8 @@ namespace CDCDevice {
                             port.name = (string)device_parm_key.GetValue("PortName");
                             port.vid = VID;
                             port.pid = PID;
-                            // Holds the matched VID/PID key name, which ComPort equality compares.
-                            port.serial = device;
+                            // Holds the device's instance key name, which ComPort equality compares.
+                            port.serial = sub_device;
                             prtList.Add(port);
                         }
                     }

@@ -264,7 +264,7 @@ namespace LanreTra.ProductData
                 if (_subSettings.Count > 0)
                     foreach (var setting in _subSettings)
                     {
-                        var newVal = setting.MaxAddress + 1;
+                        var newVal = setting.MaxAddress;
                         if (newVal > val) val = newVal;
                     }
 

@@ -111,6 +111,7 @@ namespace LanreTra.ProductData
             _defaultValue = false;
             _disabled = false;
             _hidden = false;
+            _customOption = true;
         }
 
         #region Getters

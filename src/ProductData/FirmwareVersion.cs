@@ -64,13 +64,11 @@ namespace LanreTra.ProductData
                 {
                     this._customerVersionNumber = customerVersionPair.Value;
 
-                    // Everything except digits and dots is removed, "0" is appended, and then the
-                    // dots are removed. "v1.25" becomes "1.250", then 1250. The appended "0" means
-                    // a version with no digits, such as "Unknown", parses to 0 instead of failing
-                    // on an empty string.
+                    // Everything except digits and dots is removed and "0" is put in front, so
+                    // "v1.25" becomes "01.25", then 1.25. The leading "0" means a version with no
+                    // digits, such as "Unknown", parses to 0 instead of failing on an empty string.
                     string customerVersion =
-                        Regex.Replace(_customerVersionNumber, "[^0-9.]", "") +"0";
-                    customerVersion = customerVersion.Replace(".", string.Empty);
+                        "0" + Regex.Replace(_customerVersionNumber, "[^0-9.]", "");
 
                     try
                     {

@@ -298,6 +298,10 @@ namespace LanreTra.UserData
         {
             Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
             {
+                if ((message != null) && (message.Length > 0))
+                {
+                    rdStatus!.Height = new GridLength(1, GridUnitType.Auto);
+                }
                 tbStatus!.Text = message;
                 pbProgress!.Maximum = 100;
                 pbProgress.Value = 100;

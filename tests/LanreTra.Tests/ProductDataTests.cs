@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.IO;
 using LanreTra;
 using LanreTra.ProductData;
 using Xunit;
@@ -8,9 +11,10 @@ using Xunit;
 namespace LanreTra.Tests
 {
     /// <summary>
-    /// The JSON tree that every product-data parser and the graph viewer's settings file read, and
-    /// the firmware-code store built on it.
+    /// The JSON tree that every product-data parser and the graph viewer's settings file read, the
+    /// firmware-code store built on it, and the string and version lookups of the shipped data.
     /// </summary>
+    [Collection("AppData")]
     public class ProductDataTests
     {
         [Fact]
@@ -25,6 +29,34 @@ namespace LanreTra.Tests
             // A JSON true is kept as "True", which the "1" flags of the parsers do not accept.
             Assert.Equal("True", again.GetSubValue("ok").Value);
             Assert.Null(again.GetSubValue("missing"));
+        }
+
+        [Fact]
+        public void JsonValue_ArraysAndQuotedTextReadBackUnchanged()
+        {
+            string json = "{\"a\":[\"x\",{\"b\":\"1\"}],\"s\":\"say \\\"hi\\\" \\\\ \\n\"}";
+
+            JsonValue root = JsonValue.ReadStringToJsonValue(json);
+
+            Assert.Equal(json, root.OutputToString(false));
+            Assert.Equal("say \"hi\" \\ \n", JsonValue.ReadStringToJsonValue(root.OutputToString(false)).GetSubValue("s").Value);
+        }
+
+        [Fact]
+        public void JsonValue_NumberIsWrittenWithADecimalPointUnderACommaCulture()
+        {
+            JsonValue root = new JsonValue();
+            root.AddSubValue(new JsonValue { Name = "n", Value = "1.5", DataType = JsonValue.DataTypes.NUM });
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("{\"n\":1.5}", root.OutputToString(false));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -56,6 +88,29 @@ namespace LanreTra.Tests
             FirmwareCode code = copy.GetCodeForVersion("LT200");
             Assert.Equal(7, code.Key);
             Assert.Equal(2, code.Format);
+        }
+
+        [Fact]
+        public void MultiLang_EnglishLookupIgnoresTheCurrentLanguage()
+        {
+            AppData data = new AppData(Path.Combine(AppContext.BaseDirectory, "Data"));
+            data.CurrentLanguage = data.MultiLang.GetLanguageFromCode("de");
+
+            Assert.Equal("Custom", data.MultiLang.GetEnStringByID("Custom"));
+        }
+
+        [Fact]
+        public void FirmwareManager_DemoVersionIsTheHighestCustomerVersion()
+        {
+            AppData data = new AppData(Path.Combine(AppContext.BaseDirectory, "Data"));
+            JsonValue versions = JsonValue.ReadStringToJsonValue(
+                "{\"SX1\":{\"v\":\"XT101\",\"cv\":\"v1.25\"},\"SX2\":{\"v\":\"XT102\",\"cv\":\"v2.0\"}}");
+            foreach (JsonValue version in versions.SubValues)
+            {
+                new FirmwareVersion(version, null);
+            }
+
+            Assert.Equal("XT102", data.FirmwareManager.GetDemoVersion("XT").VersionNumber);
         }
 
         [Fact]
