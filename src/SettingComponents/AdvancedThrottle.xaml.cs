@@ -660,6 +660,7 @@ namespace LanreTra.SettingComponents {
                 SetDefault();
                 throw new System.Exception("Invalid Vehicle Setup Data");
             } finally {
+                _setFromDialog = false;
                 _vehicleSetupComplete = _motorSetupComplete && _batterySetupComplete;
                 EnableDisable();
                 _disableWarningDialog = false;
@@ -760,7 +761,7 @@ namespace LanreTra.SettingComponents {
                 } else if ((controlMode & 0x1f) == 2) {
                     SelectVehicleType(_vehicleTypes[1]);
                     System.Threading.Thread.Sleep(100);
-                    SelectThrottleType(_throttleTypes[2]);
+                    SelectThrottleType(_throttleTypes[1]);
                     cbxAutoRotEn.IsChecked = false;
                 } else if ((controlMode & 0x1f) == 10) {
                     SelectVehicleType(_vehicleTypes[1]);
@@ -852,6 +853,11 @@ namespace LanreTra.SettingComponents {
             // This must run after SetBatterySetupFromByte, whose text write settles
             // _batterySetupComplete.
             _vehicleSetupComplete = _motorSetupComplete && _batterySetupComplete;
+            // Head speeds are converted back with the gear ratio. Without motor data the divisor
+            // stays -1, so every head speed comes out negative and is shown as 0.
+            if (_motorSetupComplete) {
+                motorPulsesPerRevolution = _ratio;
+            }
             bool simpleThrt = false;
             bool highGovThrt = false;
             bool lowGovThrt = false;
@@ -1213,7 +1219,7 @@ namespace LanreTra.SettingComponents {
             // 10235 is 2047 × 5, the largest Kv the long format's eleven Kv bits hold in steps of
             // 5.
             int minMotorKV = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 6400 : 10235;
-            double maxMotorRatio = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 16 : 63;
+            double maxMotorRatio = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 16 : 32;
 
             MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, minMotorKV, maxMotorRatio, "mgf");
 

@@ -228,9 +228,10 @@ namespace LanreTra.SettingComponents
                 ((AdvancedThrottle)this._control).StoreSetting(propAT);
             }
 
+            using Font boldFont = new Font(printFont, System.Drawing.FontStyle.Bold);
             foreach (string key in propAT.GetPropertyNames())
             {
-                e.Graphics.DrawString(key, new Font(printFont, System.Drawing.FontStyle.Bold), System.Drawing.Brushes.Black, x, y);
+                e.Graphics.DrawString(key, boldFont, System.Drawing.Brushes.Black, x, y);
                 // Stored values mark defaults with "(*)", which is printed as the localized word
                 // for Default in parentheses.
                 e.Graphics.DrawString(propAT.GetProperty(key).Replace("(*)", "(" + AppData.Instance.MultiLang.GetStringByID("Default") + ")"), printFont, System.Drawing.Brushes.Black, x + SettingComponent.PRINT_VALUE_OFFSET, y);

@@ -48,10 +48,12 @@ namespace LanreTra.SettingComponents
             {
                 string title = CheatCustomRange.FormatSettingValue(option.Value);
 
+                // The default is also the disabled value, unless an option is flagged as disabled.
                 if (option.DefaultValue)
                 {
                     _default = option.Value;
-                    _disabled = option.Value;
+                    if (!_component.Setting.Base.Options.Any(o => o.Disabled))
+                        _disabled = option.Value;
                 }
                 if (option.Disabled)
                 {
@@ -327,7 +329,8 @@ namespace LanreTra.SettingComponents
                     {
                         string value = option.Title.GetText();
 
-                        e.Graphics.DrawString(_name, new System.Drawing.Font(printFont, System.Drawing.FontStyle.Bold), System.Drawing.Brushes.Black, x, y);
+                        using System.Drawing.Font boldFont = new System.Drawing.Font(printFont, System.Drawing.FontStyle.Bold);
+                        e.Graphics.DrawString(_name, boldFont, System.Drawing.Brushes.Black, x, y);
                         // The "(*)" marker in an option title is printed as "(Default)".
                         e.Graphics.DrawString(value.Replace("(*)", "(Default)"), printFont, System.Drawing.Brushes.Black, x + SettingComponent.PRINT_VALUE_OFFSET, y);
                         // y advances by one line for the next setting, for example 10 pt font plus

@@ -194,6 +194,7 @@ namespace LanreTra.SettingComponents {
         }
 
         public void SetDefault() {
+            cbxClearDatalogs.IsChecked = false;
             foreach (ComboBoxItem item in cbOptions.Items) {
                 if (item.Tag != null) {
                     ControllerSettingOption option = item.Tag as ControllerSettingOption;
@@ -204,7 +205,6 @@ namespace LanreTra.SettingComponents {
                     }
                 }
             }
-            cbxClearDatalogs.IsChecked = false;
         }
 
         public void SetDisabledValue() {

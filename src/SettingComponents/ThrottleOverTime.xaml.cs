@@ -187,7 +187,7 @@ namespace LanreTra.SettingComponents
                 string filename = openFileDialog.FileName;
                 try
                 {
-                    StreamReader sr = new StreamReader(filename);
+                    using StreamReader sr = new StreamReader(filename);
 
                     // The first line is always taken as curve data, whatever it contains.
                     _controlPoints.DataStr =  sr.ReadLine();
@@ -373,9 +373,9 @@ namespace LanreTra.SettingComponents
             // Offsets are absolute in the full memory image, so the setting's Address is added to
             // the same 400/401 used by GetData.
             byte timeScaleValue = memoryArea[_component.Setting.Base.Address + 400];
-            // A zero time-scale byte or a blank image leaves the curve untouched and only switches
-            // the display off.
-            if (timeScaleValue > 0 && ValidData(memoryArea))
+            // A zero time-scale byte or a blank setting area leaves the curve untouched and only
+            // switches the display off. Only this setting's DataSize bytes are checked.
+            if (timeScaleValue > 0 && ValidData(memoryArea.Skip(_component.Setting.Base.Address).Take(_component.Setting.Base.DataSize).ToArray()))
             {
                 byte enablePerecntValue = memoryArea[_component.Setting.Base.Address + 401];
 
@@ -575,6 +575,12 @@ namespace LanreTra.SettingComponents
 
         private void Graph_MouseMove(object sender, MouseEventArgs e)
         {
+            // A release outside the graph sends no button-up here, so a drag also ends when the
+            // button is found up.
+            if (e.LeftButton != MouseButtonState.Pressed)
+            {
+                _lButtonDown = false;
+            }
             if(_lButtonDown)
             {
                 OnLButtonDown(e.GetPosition(grdGraph));
@@ -627,10 +633,10 @@ namespace LanreTra.SettingComponents
 
         public void DrawGraph(System.Drawing.Graphics g, System.Drawing.Size size, System.Drawing.Point loc, bool fillBackground)
         {
-            System.Drawing.Pen backgroundPen = new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.DarkGreen), 1);
-            System.Drawing.SolidBrush backgroundFillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
-            System.Drawing.Pen linePen = new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.White));
-            System.Drawing.SolidBrush dotFillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
+            using System.Drawing.Pen backgroundPen = new System.Drawing.Pen(System.Drawing.Color.DarkGreen, 1);
+            using System.Drawing.SolidBrush backgroundFillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+            using System.Drawing.Pen linePen = new System.Drawing.Pen(System.Drawing.Color.White);
+            using System.Drawing.SolidBrush dotFillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
 
             if (fillBackground)
             {

@@ -68,7 +68,7 @@ namespace LanreTra.SettingComponents
             }
 
             _custom = new ComboBoxItem();
-            _custom.Content = AppData.Instance.MultiLang.GetEnStringByID("Custom");
+            _custom.Content = AppData.Instance.MultiLang.GetStringByID("Custom");
             _custom.Tag = new ControllerSettingOption();
             cbTiming.Items.Add(_custom);
 
@@ -137,10 +137,12 @@ namespace LanreTra.SettingComponents
             // A null value converts to 0 and leaves the panel as it is. A non-numeric value throws
             // FormatException.
             var val = Convert.ToInt32(value);
-            // Zero or negative means off. The current selection is kept, not reset.
+            // Zero or negative means off. As in memory, bit 7 selects cbEnable index 2 and the low
+            // 7 bits are the advance, so 0x95 loads as index 2 with 21.
             if (val > 0)
             {
-                cbEnable.SelectedIndex = 1;
+                cbEnable.SelectedIndex = (val & 0x80) > 0 ? 2 : 1;
+                val &= 0x7F;
                 foreach (ComboBoxItem item in cbTiming.Items)
                 {
                     if (item.Tag != null)
@@ -157,6 +159,10 @@ namespace LanreTra.SettingComponents
                 // option valued 23 puts 23 in nudTiming.
                 cbTiming.SelectedItem = _custom;
                 nudTiming.Value = val;
+            }
+            else if (value != null)
+            {
+                cbEnable.SelectedIndex = 0;
             }
         }
 
@@ -184,8 +190,7 @@ namespace LanreTra.SettingComponents
 
         public void SetFromMemoryArea(byte[] memoryArea)
         {
-            // Resetting first means an off value, or one with no matching entry, leaves the
-            // defaults in place.
+            // Resetting first means an off value leaves the defaults in place.
             SetDefault();
             if (_component.Setting.Base.DataType == SettingDataType.Byte)
             {
@@ -206,17 +211,26 @@ namespace LanreTra.SettingComponents
                             return;
                         }
                     }
+                    // As in LoadSetting, an advance that no option has is shown as Custom.
+                    cbTiming.SelectedItem = _custom;
+                    nudTiming.Value = value;
                 }
             }
         }
 
         public void StoreSetting(Props settings)
         {
-            // Custom is checked first, because its value comes from nudTiming rather than from an
-            // option Tag.
-            if (cbTiming.SelectedItem.Equals(_custom))
+            // Off is stored as 0. Otherwise bit 7 is set for cbEnable index 2, the layout GetData
+            // writes and LoadSetting reads. Custom is checked next, because its value comes from
+            // nudTiming rather than from an option Tag.
+            long enable = cbEnable.SelectedIndex == 2 ? 0x80 : 0;
+            if (cbEnable.SelectedIndex == 0)
             {
-                settings.SetProperty(_name, nudTiming.Value.ToString());
+                settings.SetProperty(_name, "0");
+            }
+            else if (cbTiming.SelectedItem.Equals(_custom))
+            {
+                settings.SetProperty(_name, ((long)nudTiming.Value.Value | enable).ToString());
             }
             else if (cbTiming.SelectedItem != null)
             {
@@ -225,7 +239,7 @@ namespace LanreTra.SettingComponents
                 {
                     var opt = item.Tag as ControllerSettingOption;
                     if (opt != null)
-                        settings.SetProperty(_name, opt.Value.ToString());
+                        settings.SetProperty(_name, (opt.Value | enable).ToString());
                     else
                         settings.SetProperty(_name, "0");
                 }

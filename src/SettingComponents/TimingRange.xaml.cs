@@ -846,11 +846,12 @@ namespace LanreTra.SettingComponents
         /// </summary>
         public void SetDefault()
         {
-            // The start takes its first preset. SetItems rebuilds the end list for that start
-            // before the end takes its first remaining entry.
-            cbStartRpm.SelectedItem = cbStartRpm.Items[0];
+            // The start takes the preset flagged as its default, else its first preset. SetItems
+            // rebuilds the end list for that start before the end takes its flagged default if
+            // that is still listed, else its first remaining entry.
+            cbStartRpm.SelectedItem = _startRpms.FirstOrDefault(i => i.Tag == _defaultStart) ?? cbStartRpm.Items[0];
             this.SetItems();
-            cbEndRpm.SelectedItem = cbEndRpm.Items[0];
+            cbEndRpm.SelectedItem = _endRpms.FirstOrDefault(i => i.Tag == _defaultEnd && cbEndRpm.Items.Contains(i)) ?? cbEndRpm.Items[0];
         }
 
         /// <summary>

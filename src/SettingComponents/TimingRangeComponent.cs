@@ -132,7 +132,7 @@ namespace LanreTra.SettingComponents
         {
             // Returns y unchanged when nothing is printed, so the caller's vertical position does
             // not advance.
-            if (_control is TimingEnable control)
+            if (_control is TimingRange control)
             {
                 return control.PrintSetting(e, printFont, x, y, spacing);
             }
