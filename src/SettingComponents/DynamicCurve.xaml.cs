@@ -502,7 +502,7 @@ namespace LanreTra.SettingComponents
                 return;
 
             // While the button is held, each move drags the point that is already selected, and
-            // the flag stays set until MouseLeftButtonUp.
+            // the flag stays set until the button is released.
             if (_lButtonDown)
             {
                 _controlPoints.MovePoint(x, y);
@@ -589,7 +589,12 @@ namespace LanreTra.SettingComponents
         private void Graph_MouseMove(object sender, MouseEventArgs e)
         {
             // The drag update runs before the hover update, so the overlay shows the point at its
-            // new position.
+            // new position. A release outside the graph sends no button-up here, so a drag also
+            // ends when the button is found up.
+            if (e.LeftButton != MouseButtonState.Pressed)
+            {
+                _lButtonDown = false;
+            }
             if (_lButtonDown)
             {
                 OnLButtonDown(e.GetPosition(grdGraph));

@@ -1036,9 +1036,20 @@ namespace LanreTra.SettingComponents
         /// <returns>
         /// next Y value
         /// </returns>
+        /// <summary>
+        /// Prints the start and the end as StoreSetting saves them, one row each.
+        /// </summary>
         public float PrintSetting(PrintPageEventArgs e, System.Drawing.Font printFont, float x, float y, float spacing)
         {
-
+            Props props = new Props();
+            StoreSetting(props);
+            using System.Drawing.Font boldFont = new System.Drawing.Font(printFont, System.Drawing.FontStyle.Bold);
+            foreach (string key in props.GetPropertyNames())
+            {
+                e.Graphics.DrawString(key, boldFont, System.Drawing.Brushes.Black, x, y);
+                e.Graphics.DrawString(props.GetProperty(key), printFont, System.Drawing.Brushes.Black, x + SettingComponent.PRINT_VALUE_OFFSET, y);
+                y += printFont.Size + spacing;
+            }
             return y;
         }
     }
