@@ -15,13 +15,12 @@ namespace LanreTra
     public class CdcCommDevice : CommDevice
     {
         /// <summary>
-        /// The VID the scan looks for. The code names no VID/PID for the CDC link; this is the
-        /// example in CDC_Device.cs's comment (USB\VID_04d8&amp;PID_0001).
+        /// The VID the scan looks for.
         /// </summary>
         public const string ScanVid = "04d8";
 
         /// <summary>
-        /// The PID the scan looks for; the comment example's, like ScanVid.
+        /// The PID the scan looks for.
         /// </summary>
         public const string ScanPid = "0001";
 

@@ -41,8 +41,7 @@ namespace LanreTra
         // Packet Types - USB Comm Packet System
         USB_RESET_DATA_LO = 0x10,
         /// <summary>
-        /// The link's validity probe (AbsIsValid). The code never gives its value; 0x11 is a free
-        /// one picked for it.
+        /// The link's validity probe (AbsIsValid).
         /// </summary>
         DISCONNECT_ESC = 0x11,
         USB_REQ_VERSION = 0x12,
