@@ -121,7 +121,7 @@ namespace LanreTra
 
                     if (onTime != null)
                     {
-                        lblOnTime.Content = onTime.ToString();
+                        lblOnTime.Content = onTime;
                     }
                     else
                     {

@@ -1,6 +1,5 @@
 using LanreTra.SettingComponents;
 using System;
-using System.Reflection.Emit;
 
 namespace LanreTra
 {
