@@ -122,7 +122,7 @@ namespace LanreTra.ProductData
         {
             get { return _step2ImageKey; }
         }
-    }
 
-    #endregion
+        #endregion
+    }
 }
