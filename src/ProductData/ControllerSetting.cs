@@ -169,7 +169,6 @@ namespace LanreTra.ProductData
                 }
                 else if (_dataType == SettingDataType.SeparateBytes)
                 {
-                    var index = _address;
                     var dat = _dataSize;
 
                     // For SeparateBytes, Z packs one extra address per byte, lowest byte first.
@@ -178,7 +177,6 @@ namespace LanreTra.ProductData
                     {
                         // Bit 7 of each byte is not part of the address, so 0x85 gives address 5.
                         _memoryAddressList.Add(dat & 0x7F);
-                        if ((dat & 0x7F) > index) index = dat & 0x7F;
                         dat = dat >> 8;
                     }
                 }

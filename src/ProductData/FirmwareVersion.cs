@@ -139,8 +139,6 @@ namespace LanreTra.ProductData
                     this._tapPagesKey = Convert.ToInt32(tapPagesPair.Value);
                 }
 
-                json.GetSubValue("ch");
-                
                 //Add this version to the firmware list
                 AppData.Instance.FirmwareManager.AddFirmwareVersion(this);
             }
