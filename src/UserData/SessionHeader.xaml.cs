@@ -67,16 +67,16 @@ namespace LanreTra.UserData
                 // collapsed for the life of the control.
                 if (_session.CommDevice == null)
                 {
-                    rdLightsRow!.Height = new GridLength(0);
+                    rdLightsRow.Height = new GridLength(0);
                 }
                 _progressShown = false;
-                tbTitle!.Text = _session.ToString();
+                tbTitle.Text = _session.ToString();
                 // These rows have fixed heights in the XAML; they start collapsed and are opened
                 // by Select and ShowProgressBar.
-                rdExitDemo!.Height = new GridLength(0);
-                rdUsbButtonsRow!.Height = new GridLength(0);
-                rdProgress!.Height = new GridLength(0);
-                rdStatus!.Height = new GridLength(0);
+                rdExitDemo.Height = new GridLength(0);
+                rdUsbButtonsRow.Height = new GridLength(0);
+                rdProgress.Height = new GridLength(0);
+                rdStatus.Height = new GridLength(0);
             }
             return;
         }
@@ -90,11 +90,11 @@ namespace LanreTra.UserData
         {
             Application.Current?.Dispatcher.Invoke(new Action(delegate
             {
-                tbTitle!.Text = _session.ToString();
-                light1!.Background = usb ? Brushes.Green : Brushes.Red;
-                tbUsbState!.Text = AppData.Instance.MultiLang.GetStringByID(usb ? "USBConnected" : "USBDisconnected");
-                light2!.Background = device ? Brushes.Green : Brushes.Red;
-                tbDeviceState!.Text = AppData.Instance.MultiLang.GetStringByID(device ? "DeviceConnected" : "DeviceDisconnected");
+                tbTitle.Text = _session.ToString();
+                light1.Background = usb ? Brushes.Green : Brushes.Red;
+                tbUsbState.Text = AppData.Instance.MultiLang.GetStringByID(usb ? "USBConnected" : "USBDisconnected");
+                light2.Background = device ? Brushes.Green : Brushes.Red;
+                tbDeviceState.Text = AppData.Instance.MultiLang.GetStringByID(device ? "DeviceConnected" : "DeviceDisconnected");
                 _usbState = usb;
                 _deviceState = device;
             }));
@@ -109,15 +109,15 @@ namespace LanreTra.UserData
         {
             if (usb != null)
             {
-                light1!.Background = usb == true ? Brushes.Green : Brushes.Red;
-                tbUsbState!.Text = AppData.Instance.MultiLang.GetStringByID(usb == true ? "USBConnected" : "USBDisconnected");
+                light1.Background = usb == true ? Brushes.Green : Brushes.Red;
+                tbUsbState.Text = AppData.Instance.MultiLang.GetStringByID(usb == true ? "USBConnected" : "USBDisconnected");
                 _usbState = usb == true;
             }
 
             if (device != null)
             {
-                light2!.Background = device == true ? Brushes.Green : Brushes.Red;
-                tbDeviceState!.Text = AppData.Instance.MultiLang.GetStringByID(device == true ? "DeviceConnected" : "DeviceDisconnected");
+                light2.Background = device == true ? Brushes.Green : Brushes.Red;
+                tbDeviceState.Text = AppData.Instance.MultiLang.GetStringByID(device == true ? "DeviceConnected" : "DeviceDisconnected");
                 _deviceState = device == true;
             }
         }
@@ -129,7 +129,7 @@ namespace LanreTra.UserData
         {
             Application.Current?.Dispatcher.Invoke(new Action(delegate
             {
-                tbTitle!.Text = _session.ToString();
+                tbTitle.Text = _session.ToString();
             }));
         }
 
@@ -138,7 +138,7 @@ namespace LanreTra.UserData
             _selected = true;
             if (_session.DemoController != null)
             {
-                rdExitDemo!.Height = new GridLength(50);
+                rdExitDemo.Height = new GridLength(50);
             }
             // The buttons stay hidden while a transfer is showing progress; HideProgressBar brings
             // them back.
@@ -146,20 +146,20 @@ namespace LanreTra.UserData
             {
                 if (!_progressShown)
                 {
-                    rdUsbButtonsRow!.Height = new GridLength(1, GridUnitType.Auto);
+                    rdUsbButtonsRow.Height = new GridLength(1, GridUnitType.Auto);
                 }
             }
-            bdrSelected!.Background = Brushes.White;
-            bdrTab!.Background = new SolidColorBrush(Colors.White) { Opacity = 0.4 };
+            bdrSelected.Background = Brushes.White;
+            bdrTab.Background = new SolidColorBrush(Colors.White) { Opacity = 0.4 };
         }
 
         public void Deselect()
         {
             _selected = false;
-            rdExitDemo!.Height = new GridLength(0);
-            rdUsbButtonsRow!.Height = new GridLength(0);
-            bdrSelected!.Background = Brushes.Transparent;
-            bdrTab!.Background = Brushes.Transparent;
+            rdExitDemo.Height = new GridLength(0);
+            rdUsbButtonsRow.Height = new GridLength(0);
+            bdrSelected.Background = Brushes.Transparent;
+            bdrTab.Background = Brushes.Transparent;
         }
 
         private void Tab_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
@@ -167,7 +167,7 @@ namespace LanreTra.UserData
             // The selected tab keeps its white highlight; hover only tints unselected tabs.
             if (!_selected)
             {
-                bdrTab!.Background = new SolidColorBrush(Colors.LightGray) { Opacity = 0.4 };
+                bdrTab.Background = new SolidColorBrush(Colors.LightGray) { Opacity = 0.4 };
             }
         }
 
@@ -175,7 +175,7 @@ namespace LanreTra.UserData
         {
             if (!_selected)
             {
-                bdrTab!.Background = Brushes.Transparent;
+                bdrTab.Background = Brushes.Transparent;
             }
         }
 
@@ -227,7 +227,7 @@ namespace LanreTra.UserData
             // colour is reset each time so a bar left red by ShowProgressError turns blue again.
             Application.Current?.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(delegate
             {
-                pbProgress!.Foreground = new SolidColorBrush(Color.FromRgb(80, 165, 217));
+                pbProgress.Foreground = new SolidColorBrush(Color.FromRgb(80, 165, 217));
                 pbProgress.Value = min;
                 pbProgress.Minimum = min;
                 pbProgress.Maximum = max;
@@ -239,12 +239,12 @@ namespace LanreTra.UserData
                 {
                     rdStatus.Height = new GridLength(0);
                 }
-                tbStatus!.Text = message;
+                tbStatus.Text = message;
                 if (!_progressShown)
                 {
-                    rdProgress!.Height = new GridLength(20);
-                    rdExitDemo!.Height = new GridLength(0);
-                    rdUsbButtonsRow!.Height = new GridLength(0);
+                    rdProgress.Height = new GridLength(20);
+                    rdExitDemo.Height = new GridLength(0);
+                    rdUsbButtonsRow.Height = new GridLength(0);
                     _progressShown = true;
                 }
             }));
@@ -285,7 +285,7 @@ namespace LanreTra.UserData
 
             Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
             {
-                pbProgress!.Value = prog;
+                pbProgress.Value = prog;
             }));
         }
 
@@ -300,10 +300,10 @@ namespace LanreTra.UserData
             {
                 if ((message != null) && (message.Length > 0))
                 {
-                    rdStatus!.Height = new GridLength(1, GridUnitType.Auto);
+                    rdStatus.Height = new GridLength(1, GridUnitType.Auto);
                 }
-                tbStatus!.Text = message;
-                pbProgress!.Maximum = 100;
+                tbStatus.Text = message;
+                pbProgress.Maximum = 100;
                 pbProgress.Value = 100;
                 pbProgress.Foreground = Brushes.Red;
             }));
@@ -319,17 +319,17 @@ namespace LanreTra.UserData
             // shows.
             Application.Current?.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
             {
-                rdProgress!.Height = new GridLength(0);
-                rdStatus!.Height = new GridLength(0);
+                rdProgress.Height = new GridLength(0);
+                rdStatus.Height = new GridLength(0);
                 if (_selected)
                 {
                     if (_session.DemoController != null)
                     {
-                        rdExitDemo!.Height = new GridLength(50);
+                        rdExitDemo.Height = new GridLength(50);
                     }
                     if ((_session.CommDevice != null) && (_session.Controller != null))
                     {
-                        rdUsbButtonsRow!.Height = new GridLength(1, GridUnitType.Auto);
+                        rdUsbButtonsRow.Height = new GridLength(1, GridUnitType.Auto);
                     }
                 }
                 _progressShown = false;
@@ -339,7 +339,7 @@ namespace LanreTra.UserData
         public void SetFontSize(double size)
         {
             // The title is kept two points above the given size, e.g. 12 gives 14.
-            tbTitle!.FontSize = size + 2;
+            tbTitle.FontSize = size + 2;
         }
     }
 }
