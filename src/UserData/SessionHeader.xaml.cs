@@ -91,9 +91,9 @@ namespace LanreTra.UserData
             Application.Current?.Dispatcher.Invoke(new Action(delegate
             {
                 tbTitle.Text = _session.ToString();
-                light1.Background = usb ? Brushes.Green : Brushes.Red;
+                bdrUsbLight.Background = usb ? Brushes.Green : Brushes.Red;
                 tbUsbState.Text = AppData.Instance.MultiLang.GetStringByID(usb ? "USBConnected" : "USBDisconnected");
-                light2.Background = device ? Brushes.Green : Brushes.Red;
+                bdrDeviceLight.Background = device ? Brushes.Green : Brushes.Red;
                 tbDeviceState.Text = AppData.Instance.MultiLang.GetStringByID(device ? "DeviceConnected" : "DeviceDisconnected");
                 _usbState = usb;
                 _deviceState = device;
@@ -109,14 +109,14 @@ namespace LanreTra.UserData
         {
             if (usb != null)
             {
-                light1.Background = usb == true ? Brushes.Green : Brushes.Red;
+                bdrUsbLight.Background = usb == true ? Brushes.Green : Brushes.Red;
                 tbUsbState.Text = AppData.Instance.MultiLang.GetStringByID(usb == true ? "USBConnected" : "USBDisconnected");
                 _usbState = usb == true;
             }
 
             if (device != null)
             {
-                light2.Background = device == true ? Brushes.Green : Brushes.Red;
+                bdrDeviceLight.Background = device == true ? Brushes.Green : Brushes.Red;
                 tbDeviceState.Text = AppData.Instance.MultiLang.GetStringByID(device == true ? "DeviceConnected" : "DeviceDisconnected");
                 _deviceState = device == true;
             }
