@@ -1218,10 +1218,10 @@ namespace LanreTra.SettingComponents {
         private void SetupMotor(bool showDialog = false) {
             // 10235 is 2047 × 5, the largest Kv the long format's eleven Kv bits hold in steps of
             // 5.
-            int minMotorKV = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 6400 : 10235;
+            int maxMotorKV = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 6400 : 10235;
             double maxMotorRatio = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 16 : 32;
 
-            MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, minMotorKV, maxMotorRatio, "mgf");
+            MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, maxMotorKV, maxMotorRatio, "mgf");
 
             AppData.Instance.Main.AddWindow(form.WindowKey, form, showDialog);
             if (form.Result == LanreTra.DialogResult.OK) {

@@ -55,7 +55,7 @@ namespace LanreTra.SettingComponents
             lblTitleBar.Content = AppData.Instance.MultiLang.GetStringByID("CHEATActivationCustomRange");
         }
 
-        private void CloseWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void CloseWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             _result = LanreTra.DialogResult.Cancel;
             Close();

@@ -660,7 +660,7 @@ namespace LanreTra.SettingComponents
         /// <param name="loc"></param>
         public void DrawGraph(Graphics g, System.Drawing.Size size, System.Drawing.Point loc, bool fillBackground)
         {
-            using Pen bluePen = new Pen(System.Drawing.Color.DarkGreen, 1f);
+            using Pen greenPen = new Pen(System.Drawing.Color.DarkGreen, 1f);
             using System.Drawing.SolidBrush blackBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
             using Pen whitePen = new Pen(System.Drawing.Color.White);
             using System.Drawing.SolidBrush blueBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
@@ -671,7 +671,7 @@ namespace LanreTra.SettingComponents
             if (fillBackground)
                 g.FillRectangle(blackBrush, loc.X, loc.Y, size.Width, size.Height);
             else
-                g.DrawRectangle(bluePen, loc.X, loc.Y, size.Width, size.Height);
+                g.DrawRectangle(greenPen, loc.X, loc.Y, size.Width, size.Height);
 
             // Nine interior lines in each direction make a 10x10 grid. Integer division puts the
             // first vertical line of a 225-wide graph at 22.
@@ -679,10 +679,10 @@ namespace LanreTra.SettingComponents
             {
                 p1 = new System.Drawing.Point(loc.X + (size.Width * i) / 10, loc.Y);
                 p2 = new System.Drawing.Point(loc.X + (size.Width * i) / 10, loc.Y + size.Height);
-                g.DrawLine(bluePen, p1, p2);
+                g.DrawLine(greenPen, p1, p2);
                 p1 = new System.Drawing.Point(loc.X, loc.Y + (size.Height * i) / 10);
                 p2 = new System.Drawing.Point(loc.X + size.Width, loc.Y + (size.Height * i) / 10);
-                g.DrawLine(bluePen, p1, p2);
+                g.DrawLine(greenPen, p1, p2);
 
             }
 

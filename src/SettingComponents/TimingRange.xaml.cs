@@ -585,17 +585,17 @@ namespace LanreTra.SettingComponents
         /// <exception cref="System.Exception">No value to set the setting.</exception>
         public void LoadSetting(Props settings, bool remove)
         {
-            string val = _name + " - Start RPM";
+            string key = _name + " - Start RPM";
             // A preset is found by its English title, compared without regard to case. Anything
             // else is treated as a custom number.
-            string code = settings.GetProperty(val);
+            string code = settings.GetProperty(key);
 
             // A missing key resets both fields to defaults before throwing. If only the end key is
             // missing, the start read above is overwritten by that reset.
             if (code == null)
             {
                 this.SetDefault();
-                throw new Exception("No value to set '" + val + ".'");
+                throw new Exception("No value to set '" + key + ".'");
             }
 
             bool set = false;
@@ -632,18 +632,18 @@ namespace LanreTra.SettingComponents
             // The key is removed only after it was found and applied.
             if (remove)
             {
-                settings.RemoveProperty(val);
+                settings.RemoveProperty(key);
             }
 
             // The end is read after the start so it is matched against the end list already
             // rebuilt for the loaded start.
-            val = _name + " - End RPM";
-            code = settings.GetProperty(val);
+            key = _name + " - End RPM";
+            code = settings.GetProperty(key);
 
             if (code == null)
             {
                 this.SetDefault();
-                throw new Exception("No value to set '" + val + ".'");
+                throw new Exception("No value to set '" + key + ".'");
             }
 
             set = false;
@@ -679,7 +679,7 @@ namespace LanreTra.SettingComponents
 
             if (remove)
             {
-                settings.RemoveProperty(val);
+                settings.RemoveProperty(key);
             }
 
         }
