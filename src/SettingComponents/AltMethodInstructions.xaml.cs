@@ -57,7 +57,7 @@ namespace LanreTra.SettingComponents
                 try { range.Load(stream, DataFormats.Rtf); }
                 catch (Exception e) { Console.WriteLine(e.ToString()); }
             }
-            catch (Exception xyz){ Console.WriteLine(xyz.ToString()); }
+            catch (Exception ex){ Console.WriteLine(ex.ToString()); }
         }
 
         /// <summary>

@@ -168,9 +168,9 @@ namespace LanreTra.SettingComponents
 
                     sw.Close();
                 }
-                catch (Exception d)
+                catch (Exception ex)
                 {
-                    RichMessageBox.Show(AppData.Instance.Main, "Error: " + d.Message);
+                    RichMessageBox.Show(AppData.Instance.Main, "Error: " + ex.Message);
                 }
             }
 
@@ -244,9 +244,9 @@ namespace LanreTra.SettingComponents
                     _graph.InvalidateVisual();
                     sr.Close();
                 }
-                catch (Exception d)
+                catch (Exception ex)
                 {
-                    RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("Error")+": " + d.Message);
+                    RichMessageBox.Show(AppData.Instance.Main, AppData.Instance.MultiLang.GetStringByID("Error")+": " + ex.Message);
                 }
             }
         }
