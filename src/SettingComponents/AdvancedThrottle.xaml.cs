@@ -1134,7 +1134,7 @@ namespace LanreTra.SettingComponents {
             if (item != null) {
                 VehicleType vt = item.Tag as VehicleType;
                 if (vt != null) {
-                    int newVehicleTypeIndex = (int)vt.IDX;
+                    int newVehicleTypeIndex = vt.IDX;
                     if (!_disableWarningDialog) {
                         if (newVehicleTypeIndex != -1) {
                             if (!_vehicleTypeWarningDisplayed[newVehicleTypeIndex]) {

@@ -698,7 +698,7 @@ namespace LanreTra.SettingComponents
                 // Integer math scales the height. Example: height 150, value 128, MaxValue 255
                 // gives 19200/255 = 75 units below the top edge.
                 p2 = new System.Drawing.Point(
-                    loc.X + (int)((double)size.Width * (double)i / (outpInterp.Length - 1)),
+                    loc.X + (int)((double)size.Width * i / (outpInterp.Length - 1)),
                     loc.Y + size.Height - size.Height * outpInterp[i] / _controlPoints.MaxValue
                     );
                 g.DrawLine(whitePen, p1, p2);

@@ -797,11 +797,11 @@ namespace LanreTra.SettingComponents
             {
                 // Filled with the background brush and outlined with the divider colour. Without
                 // fill, only a background-coloured outline is drawn.
-                dc.DrawRectangle(backgroundPen.Brush, divPen, new System.Windows.Rect(0d, 0d, (double)width, (double)height));
+                dc.DrawRectangle(backgroundPen.Brush, divPen, new System.Windows.Rect(0d, 0d, width, height));
             }
             else
             {
-                dc.DrawRectangle(System.Windows.Media.Brushes.Transparent, backgroundPen, new System.Windows.Rect(0d, 0d, (double)width, (double)height));
+                dc.DrawRectangle(System.Windows.Media.Brushes.Transparent, backgroundPen, new System.Windows.Rect(0d, 0d, width, height));
             }
 
             for (int i = 1; i < 10; i++)

@@ -53,7 +53,7 @@ namespace LanreTra.SettingComponents
                 // so 12500 gives 12.5 counts per volt.
                 if (option.Title.GetEnText().Equals("COUNTS_PER_VOLT_X_1000"))
                 {
-                    _countsPerVolt = (double)option.Value / 1000.0;
+                    _countsPerVolt = option.Value / 1000.0;
                     continue;
                 }
 
@@ -105,14 +105,14 @@ namespace LanreTra.SettingComponents
                     // -1 and 0 both mean no motor data. Values outside 1 to 2048 leave _kv as it
                     // was.
                     if (kv_val == -1 || kv_val == 0) _kv = -1;
-                    else if (kv_val > 0 && kv_val <= 2048) _kv = (int)kv_val;
+                    else if (kv_val > 0 && kv_val <= 2048) _kv = kv_val;
                 }
 
                 // This resets the selection to Off, so the saved value is restored after it. A
                 // saved value of 0 means Off.
                 PerformTest_Checked(null, null);
 
-                double value = (double)double.Parse(settings.GetProperty(_name + " " + AppData.Instance.MultiLang.GetStringByID("Value")));
+                double value = double.Parse(settings.GetProperty(_name + " " + AppData.Instance.MultiLang.GetStringByID("Value")));
                 if (value == 0)
                 {
                     cbOptions.SelectedIndex = 0;
@@ -187,7 +187,7 @@ namespace LanreTra.SettingComponents
                 }
                 else
                 {
-                    _kv = (int)storedKv;
+                    _kv = storedKv;
                     cbxPerformTest.IsChecked = false;
                 }
 
@@ -197,7 +197,7 @@ namespace LanreTra.SettingComponents
 
                 // Converts counts back to tenths, truncating: 19 / 12.5 * 10 = 15.2 becomes 15,
                 // shown as 1.5.
-                int value = (int)((double)storedValue / _countsPerVolt * 10);
+                int value = (int)(storedValue / _countsPerVolt * 10);
                 if (value == 0)
                 {
                     cbOptions.SelectedIndex = 0;
@@ -264,7 +264,7 @@ namespace LanreTra.SettingComponents
 
             // Anything above one byte is clamped to 255, so a high custom value times a large
             // counts-per-volt figure saturates.
-            if (value > (byte)0xFF) value_byte = (byte)0xFF;
+            if (value > 0xFF) value_byte = 0xFF;
             else value_byte = (byte)value;
 
             if (cbxPerformTest.IsChecked == true)
@@ -343,7 +343,7 @@ namespace LanreTra.SettingComponents
                         if (selectedCtrlOption != null)
                         {
                             // Option values are in tenths, so 25 shows as 2.5.
-                            nudCustom.Value = (decimal)((double)selectedCtrlOption.Value / 10.0);
+                            nudCustom.Value = (decimal)(selectedCtrlOption.Value / 10.0);
                         }
                     }
                 }
@@ -374,7 +374,7 @@ namespace LanreTra.SettingComponents
 
         private int convertMotorSpecsToRichKv(int kv, int poles)
         {
-            return (int)(TorqueLimit._answerConstant * (double)kv * (double)poles / _countsPerVolt + 0.5);
+            return (int)(TorqueLimit._answerConstant * kv * poles / _countsPerVolt + 0.5);
         }
 
         private int convertRichKvToEKv(int richKv)

@@ -570,7 +570,7 @@ namespace LanreTra.SettingComponents.DynamicCurveClasses
             {
                 double h0 = points[i].X - points[i - 1].X;
                 double h1 = points[i + 1].X - points[i].X;
-                double rhs = 6 * ((double)(points[i + 1].Y - points[i].Y) / h1 - (double)(points[i].Y - points[i - 1].Y) / h0);
+                double rhs = 6 * ((points[i + 1].Y - points[i].Y) / h1 - (points[i].Y - points[i - 1].Y) / h0);
                 double diag = 2 * (h0 + h1) - h0 * c[i - 1];
                 c[i] = h1 / diag;
                 d[i] = (rhs - h0 * d[i - 1]) / diag;
