@@ -1268,8 +1268,6 @@ namespace LanreTra.SettingComponents {
         private void BatteryVoltage_TextChanged(object sender, TextChangedEventArgs e) {
             _batterySetupComplete = true;
             try {
-
-                List<BatteryType> batTypes = BatteryType.GetTypes();
                 _packVoltage = double.Parse(tbxBatteryVoltage.Text);
                 tbxBatteryVoltage.Foreground = Brushes.Black;
                 _batterySetupComplete = true;
