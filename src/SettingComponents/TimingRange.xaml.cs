@@ -806,7 +806,7 @@ namespace LanreTra.SettingComponents
         }
 
         /// <summary>
-        /// Calculates the custom GUI value given the custom setting value.
+        /// Calculates the custom setting value given the gui value.
         /// </summary>
         /// <param name="customGui">The gui value</param>
         /// <returns>the setting value</returns>
@@ -817,7 +817,7 @@ namespace LanreTra.SettingComponents
         }
 
         /// <summary>
-        /// Calculates the custom setting value given the gui value.
+        /// Calculates the custom GUI value given the custom setting value.
         /// </summary>
         /// <param name="customSetting">The setting value</param>
         /// <returns>the gui value</returns>
@@ -1036,9 +1036,6 @@ namespace LanreTra.SettingComponents
         /// <returns>
         /// next Y value
         /// </returns>
-        /// <summary>
-        /// Prints the start and the end as StoreSetting saves them, one row each.
-        /// </summary>
         public float PrintSetting(PrintPageEventArgs e, System.Drawing.Font printFont, float x, float y, float spacing)
         {
             Props props = new Props();
