@@ -262,9 +262,9 @@ namespace LanreTra.SettingComponents {
 
             lblThrottleType.Content = multiLang.GetStringByID("ThrottleType");
             foreach (ComboBoxItem item in cbThrottleType.Items) {
-                ThrottleType vt = item.Tag as ThrottleType;
-                if (vt != null) {
-                    item.Content = multiLang.GetStringByID(vt.MLID);
+                ThrottleType tt = item.Tag as ThrottleType;
+                if (tt != null) {
+                    item.Content = multiLang.GetStringByID(tt.MLID);
                 }
             }
 
