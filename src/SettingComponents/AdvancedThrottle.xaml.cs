@@ -262,9 +262,9 @@ namespace LanreTra.SettingComponents {
 
             lblThrottleType.Content = multiLang.GetStringByID("ThrottleType");
             foreach (ComboBoxItem item in cbThrottleType.Items) {
-                ThrottleType vt = item.Tag as ThrottleType;
-                if (vt != null) {
-                    item.Content = multiLang.GetStringByID(vt.MLID);
+                ThrottleType tt = item.Tag as ThrottleType;
+                if (tt != null) {
+                    item.Content = multiLang.GetStringByID(tt.MLID);
                 }
             }
 
@@ -1134,7 +1134,7 @@ namespace LanreTra.SettingComponents {
             if (item != null) {
                 VehicleType vt = item.Tag as VehicleType;
                 if (vt != null) {
-                    int newVehicleTypeIndex = (int)vt.IDX;
+                    int newVehicleTypeIndex = vt.IDX;
                     if (!_disableWarningDialog) {
                         if (newVehicleTypeIndex != -1) {
                             if (!_vehicleTypeWarningDisplayed[newVehicleTypeIndex]) {
@@ -1218,10 +1218,10 @@ namespace LanreTra.SettingComponents {
         private void SetupMotor(bool showDialog = false) {
             // 10235 is 2047 × 5, the largest Kv the long format's eleven Kv bits hold in steps of
             // 5.
-            int minMotorKV = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 6400 : 10235;
+            int maxMotorKV = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 6400 : 10235;
             double maxMotorRatio = _programValsFormat == ORIGINAL_PROGRAM_VALS_FORMAT ? 16 : 32;
 
-            MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, minMotorKV, maxMotorRatio, "mgf");
+            MotorAndGearingForm form = new MotorAndGearingForm(_ratio, _pinion, _mainGear, _ratio == 1.0, _kv, _poleCount, maxMotorKV, maxMotorRatio, "mgf");
 
             AppData.Instance.Main.AddWindow(form.WindowKey, form, showDialog);
             if (form.Result == LanreTra.DialogResult.OK) {
@@ -1268,8 +1268,6 @@ namespace LanreTra.SettingComponents {
         private void BatteryVoltage_TextChanged(object sender, TextChangedEventArgs e) {
             _batterySetupComplete = true;
             try {
-
-                List<BatteryType> batTypes = BatteryType.GetTypes();
                 _packVoltage = double.Parse(tbxBatteryVoltage.Text);
                 tbxBatteryVoltage.Foreground = Brushes.Black;
                 _batterySetupComplete = true;

@@ -585,17 +585,17 @@ namespace LanreTra.SettingComponents
         /// <exception cref="System.Exception">No value to set the setting.</exception>
         public void LoadSetting(Props settings, bool remove)
         {
-            string val = _name + " - Start RPM";
+            string key = _name + " - Start RPM";
             // A preset is found by its English title, compared without regard to case. Anything
             // else is treated as a custom number.
-            string code = settings.GetProperty(val);
+            string code = settings.GetProperty(key);
 
             // A missing key resets both fields to defaults before throwing. If only the end key is
             // missing, the start read above is overwritten by that reset.
             if (code == null)
             {
                 this.SetDefault();
-                throw new Exception("No value to set '" + val + ".'");
+                throw new Exception("No value to set '" + key + ".'");
             }
 
             bool set = false;
@@ -632,18 +632,18 @@ namespace LanreTra.SettingComponents
             // The key is removed only after it was found and applied.
             if (remove)
             {
-                settings.RemoveProperty(val);
+                settings.RemoveProperty(key);
             }
 
             // The end is read after the start so it is matched against the end list already
             // rebuilt for the loaded start.
-            val = _name + " - End RPM";
-            code = settings.GetProperty(val);
+            key = _name + " - End RPM";
+            code = settings.GetProperty(key);
 
             if (code == null)
             {
                 this.SetDefault();
-                throw new Exception("No value to set '" + val + ".'");
+                throw new Exception("No value to set '" + key + ".'");
             }
 
             set = false;
@@ -679,7 +679,7 @@ namespace LanreTra.SettingComponents
 
             if (remove)
             {
-                settings.RemoveProperty(val);
+                settings.RemoveProperty(key);
             }
 
         }
@@ -806,7 +806,7 @@ namespace LanreTra.SettingComponents
         }
 
         /// <summary>
-        /// Calculates the custom GUI value given the custom setting value.
+        /// Calculates the custom setting value given the gui value.
         /// </summary>
         /// <param name="customGui">The gui value</param>
         /// <returns>the setting value</returns>
@@ -817,7 +817,7 @@ namespace LanreTra.SettingComponents
         }
 
         /// <summary>
-        /// Calculates the custom setting value given the gui value.
+        /// Calculates the custom GUI value given the custom setting value.
         /// </summary>
         /// <param name="customSetting">The setting value</param>
         /// <returns>the gui value</returns>
@@ -1036,9 +1036,6 @@ namespace LanreTra.SettingComponents
         /// <returns>
         /// next Y value
         /// </returns>
-        /// <summary>
-        /// Prints the start and the end as StoreSetting saves them, one row each.
-        /// </summary>
         public float PrintSetting(PrintPageEventArgs e, System.Drawing.Font printFont, float x, float y, float spacing)
         {
             Props props = new Props();
