@@ -52,13 +52,13 @@ namespace LanreTra.SettingComponents
                     // An ordinary warning shows once per control. A stern warning shows every time
                     // its bits become set.
                     _sternWarning = false;
-                    _bitSetValue = (long)item.Value;
+                    _bitSetValue = item.Value;
                     _bitSetWarning = item.HelpText;
                 }
                 else if (item.Title.GetEnText().Equals("BITSET_STERN_WARNING"))
                 {
                     _sternWarning = true;
-                    _bitSetValue = (long)item.Value;
+                    _bitSetValue = item.Value;
                     _bitSetWarning = item.HelpText;
                 }
                 else
@@ -66,11 +66,11 @@ namespace LanreTra.SettingComponents
                     if (item.DefaultValue)
                     {
                         // Example: options 1 and 4 flagged as default give a default value of 5.
-                        _default |= (long)item.Value;
+                        _default |= item.Value;
                     }
                     if (item.Disabled)
                     {
-                        _disabled |= (long)item.Value;
+                        _disabled |= item.Value;
                     }
                     AddCheckbox(item);
                     // Warning options are left out of DisplayedOptions because they have no
@@ -244,7 +244,7 @@ namespace LanreTra.SettingComponents
                         if (optItem != null)
                         {
                             // Example: boxes with Values 1 and 8 checked give 9.
-                            value |= (long)optItem.Value;
+                            value |= optItem.Value;
                         }
                     }
                 }

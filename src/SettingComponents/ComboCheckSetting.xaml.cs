@@ -388,10 +388,9 @@ namespace LanreTra.SettingComponents
                 case SettingDataType.CygnalInt:
                     value = SettingComponent.FromCygnalInt(memoryArea, _component.Setting.Base.Address, true);
                     break;
-                // A float setting is truncated toward zero by the cast before its options are
-                // matched. An unlisted data type leaves the value at 0.
+                // An unlisted data type leaves the value at 0.
                 case SettingDataType.CygnalFloat:
-                    value = (long)SettingComponent.FromCygnalFloat(memoryArea, _component.Setting.Base.Address);
+                    value = SettingComponent.FromCygnalFloat(memoryArea, _component.Setting.Base.Address);
                     break;
             }
 

@@ -83,7 +83,7 @@ namespace LanreTra.SettingComponents
         public void StoreSetting(Props settings)
         {
             // Saved as a double under the same English key that LoadSetting reads.
-            settings.SetProperty(_name.GetEnText(), (double)_val);
+            settings.SetProperty(_name.GetEnText(), _val);
         }
 
         string ValToNameString(int val)

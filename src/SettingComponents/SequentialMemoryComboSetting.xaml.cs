@@ -46,12 +46,12 @@ namespace LanreTra.SettingComponents
                 if (text.Equals("GREATER_THAN_WARNING"))
                 {
                     _greaterThanAmount = (int)entry.Value;
-                    _greaterThanWarning = entry.HelpText ?? null;
+                    _greaterThanWarning = entry.HelpText;
                 }
                 else if (text.Equals("LESS_THAN_WARNING"))
                 {
                     _lessThanAmount = (int)entry.Value;
-                    _lessThanWarning = entry.HelpText ?? null;
+                    _lessThanWarning = entry.HelpText;
                 }
                 else
                 {
