@@ -71,18 +71,18 @@ public class ESCFirmwareSettingComponent : SettingComponent
     {
         // The constructor always creates an EscFirmwareDisplay, so this check passes here and
         // loading is left to the display.
-        if (_control is EscFirmwareDisplay espFirm)            
+        if (_control is EscFirmwareDisplay display)            
         {
-            espFirm.LoadSetting(settings, remove);
+            display.LoadSetting(settings, remove);
         }
 
     }
 
     public override void LocalizeForm()
     {
-        if (_control is EscFirmwareDisplay espFirm)            
+        if (_control is EscFirmwareDisplay display)            
         {
-            espFirm.LocalizeForm();
+            display.LocalizeForm();
         }
 
     }
@@ -109,9 +109,9 @@ public class ESCFirmwareSettingComponent : SettingComponent
 
     public override void StoreSetting(Props settings)
     {
-        if (_control is EscFirmwareDisplay espFirm)
+        if (_control is EscFirmwareDisplay display)
         {
-            espFirm.StoreSetting(settings);
+            display.StoreSetting(settings);
         }
     }
 

@@ -104,12 +104,12 @@ namespace LanreTra.SettingComponents {
             List<string> keyList = new List<string>();
 
             if (cbOptions.SelectedItem != null) {
-                ComboBoxItem myOption = cbOptions.SelectedItem as ComboBoxItem;
-                if(myOption != null) {
+                ComboBoxItem selectedItem = cbOptions.SelectedItem as ComboBoxItem;
+                if(selectedItem != null) {
                     foreach (ComboBoxItem item in cbOptions.Items) {
-                        if(item.Equals(myOption)) {
-                            if(myOption.Tag != null) {
-                                ControllerSettingOption option = myOption.Tag as ControllerSettingOption;
+                        if(item.Equals(selectedItem)) {
+                            if(selectedItem.Tag != null) {
+                                ControllerSettingOption option = selectedItem.Tag as ControllerSettingOption;
 
                                 if(option != null && option.DisablesSettings != null && option.DisablesSettings.Length > 0) {
                                     keyList.Add(option.DisablesSettings);
@@ -240,7 +240,7 @@ namespace LanreTra.SettingComponents {
             cbxClearDatalogs.IsChecked = ((value & _checkboxOverlay) == _checkboxOverlay);
             value &= ~_checkboxOverlay;
 
-            ComboBoxItem DefaultOption = null;
+            ComboBoxItem defaultItem = null;
 
             // An exact match selects that mode and returns. Otherwise the last default option seen
             // is used, and with no default the selection stays as it was.
@@ -253,13 +253,13 @@ namespace LanreTra.SettingComponents {
                             cbOptions.SelectedItem = item;
                             return;
                         } else if (option.DefaultValue) {
-                            DefaultOption = item;
+                            defaultItem = item;
                         }
                     }
                 }
             }
-            if (DefaultOption != null) {
-                cbOptions.SelectedItem = DefaultOption;
+            if (defaultItem != null) {
+                cbOptions.SelectedItem = defaultItem;
             }
         }
 

@@ -80,7 +80,7 @@ namespace LanreTra.SettingComponents
         public byte[] GetData()
         {
             byte[] write = null;
-            int tmp = 0;
+            int selectedValue = 0;
 
             if (cbOptions.SelectedItem != null)
             {
@@ -89,7 +89,7 @@ namespace LanreTra.SettingComponents
                     if (item.Tag != null)
                     {
                         var option = item.Tag as ControllerSettingOption;
-                        if (option != null) tmp = (int)option.Value;
+                        if (option != null) selectedValue = (int)option.Value;
                     }
                 }
             }
@@ -97,21 +97,21 @@ namespace LanreTra.SettingComponents
             switch (_component.Setting.Base.DataType)
             {
                 case SettingDataType.Byte:
-                    write = SettingComponent.ToCygnalByte(tmp);
+                    write = SettingComponent.ToCygnalByte(selectedValue);
                     break;
                 case SettingDataType.CygnalShort:
-                    write = SettingComponent.ToCygnalShort(tmp, true);
+                    write = SettingComponent.ToCygnalShort(selectedValue, true);
                     break;
                 case SettingDataType.CygnalInt:
-                    write = SettingComponent.ToCygnalInt(tmp, true);
+                    write = SettingComponent.ToCygnalInt(selectedValue, true);
                     break;
                 case SettingDataType.CygnalFloat:
-                    write = SettingComponent.ToCygnalFloat(tmp);
+                    write = SettingComponent.ToCygnalFloat(selectedValue);
                     break;
                 default:
                     throw new Exception("Bad Data Type");
             }
-            if (_component.Setting.ProgrammedValue != tmp)
+            if (_component.Setting.ProgrammedValue != selectedValue)
             {
                 _remaining--;
             }
