@@ -31,7 +31,7 @@ namespace LanreTra.SettingComponents
 
         public System.Windows.Controls.UserControl Display => _control;
 
-        // Интерфейс SettingComponent
+        // SettingComponent members
         public override System.Windows.Controls.UserControl GetDisplay() => _control;
 
         public override ControllerSettingValue GetSetting() => _setting;
