@@ -290,20 +290,20 @@ namespace LanreTra.SettingComponents
 
                 // Without a controller, the bundled sample CSV is shown instead of device data.
                 using var fileStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("LanreTra.MyResources.ICESampleDataLog.csv");
-                string productName, firmwareVersion;
-                int numBytesPerSample;
-                double logInterval;
-                int recordedError;
+                string notes, esc;
+                int kv;
+                double gearRatio;
+                int numPoles;
 
-                var sessions = Datalog_Session.ParseMultiSessionFile(null, new System.IO.StreamReader(fileStream), out productName, out firmwareVersion, out recordedError, out logInterval, out numBytesPerSample);
-                // An empty firmware version from the sample file is replaced so the viewer has
+                var sessions = Datalog_Session.ParseMultiSessionFile(null, new System.IO.StreamReader(fileStream), out notes, out esc, out numPoles, out gearRatio, out kv);
+                // An empty ESC name from the sample file is replaced so the viewer has
                 // something to display.
-                if (firmwareVersion == "")
+                if (esc == "")
                 {
-                    firmwareVersion = "Demo Mode";
+                    esc = "Demo Mode";
                 }
 
-                GraphViewerWindow graphViewerWindow = new GraphViewerWindow(productName, firmwareVersion, this._loggedData, recordedError, logInterval, numBytesPerSample);
+                GraphViewerWindow graphViewerWindow = new GraphViewerWindow(notes, esc, this._loggedData, numPoles, gearRatio, kv);
                 graphViewerWindow.Show();
                 graphViewerWindow.AddSessions(sessions.ToList());
                 graphViewerWindow.ShowFirstSession();
