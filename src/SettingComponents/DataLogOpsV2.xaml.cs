@@ -52,33 +52,33 @@ namespace LanreTra.SettingComponents
             // one. NTC_PULLUP_RESISTANCE and TEMP_LINEAR_SLOPE are kept apart, and the one that
             // matches TEMP_MEAS_TYPE becomes _temperatureConst.
             double ntcPullup = _temperatureConst, linearSlope = _temperatureConst;
-            foreach (ControllerSettingOption withfactor in _component.Setting.Base.Options.OrderBy(o => o.Value))
+            foreach (ControllerSettingOption option in _component.Setting.Base.Options.OrderBy(o => o.Value))
             {
-                string title = withfactor.Title.GetEnText();
+                string title = option.Title.GetEnText();
                 if (title.Equals("CURRENT_FACTOR"))
-                    _currentFactor = withfactor.Value;
+                    _currentFactor = option.Value;
                 else if (title.Equals("VOLTAGE_FACTOR"))
-                    _voltageFactor = withfactor.Value / 10000.0;
+                    _voltageFactor = option.Value / 10000.0;
                 else if (title.Equals("BEC_VOLTAGE_FACTOR"))
-                    _becVoltageFactor = withfactor.Value / 10000.0;
+                    _becVoltageFactor = option.Value / 10000.0;
                 else if (title.Equals("TEMP_MEAS_TYPE"))
-                    _temperatureType = (TemperatureType)((int)withfactor.Value);
+                    _temperatureType = (TemperatureType)option.Value;
                 else if (title.Equals("NTC_PULLUP_RESISTANCE"))
-                    ntcPullup = withfactor.Value;
+                    ntcPullup = option.Value;
                 else if (title.Equals("TEMP_LINEAR_SLOPE"))
-                    linearSlope = withfactor.Value / 10000.0;
+                    linearSlope = option.Value / 10000.0;
                 else if (title.Equals("EXCESSIVE_VOLTAGE"))
-                    _excessiveVoltageThreshold = withfactor.Value;
+                    _excessiveVoltageThreshold = option.Value;
                 else if (title.Equals("EXCESSIVE_RIPPLE"))
-                    _excessiveRippleThreshold = withfactor.Value;
+                    _excessiveRippleThreshold = option.Value;
                 else if (title.Equals("EXCESSIVE_CURRENT"))
-                    _excessiveCurrentThreshold = withfactor.Value;
+                    _excessiveCurrentThreshold = option.Value;
                 else if (title.Equals("EXCESSIVE_TEMP"))
-                    _excessiveTemperatureThreshold = withfactor.Value;
+                    _excessiveTemperatureThreshold = option.Value;
                 else if (title.Equals("EXCESSIVE_SPEED"))
-                    _excessiveSpeedThreshold = withfactor.Value;
+                    _excessiveSpeedThreshold = option.Value;
                 else if (title.Equals("EXCESSIVE_MOTOR_TEMP"))
-                    _excessiveMotorTemperatureThreshold = withfactor.Value;
+                    _excessiveMotorTemperatureThreshold = option.Value;
             }
             _temperatureConst = _temperatureType == TemperatureType.Linear ? linearSlope : ntcPullup;
 
