@@ -44,68 +44,68 @@ namespace LanreTra.SettingComponents
 		{
 			// _control is readonly and always set to a DataLogEnabled by the constructor, so these
 			// type checks pass; the fallback results below only matter if that changes.
-			if (_control is DataLogEnabled baseClass)
-				baseClass.Disable(disable);
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.Disable(disable);
 		}
 
 		public override void LoadSetting(Props settings, bool remove)
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.LoadSetting(settings, remove);
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.LoadSetting(settings, remove);
 		}
 
 		public override void LocalizeForm()
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.LocalizeForm();
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.LocalizeForm();
 		}
 
 		public override void RealTimeSettingsUpdate()
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.RealTimeSettingsUpdate();
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.RealTimeSettingsUpdate();
 		}
 
 		public override void SetDefault()
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.SetDefault();
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.SetDefault();
 		}
 
 		public override void SetDisabledValue()
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.SetDisabledValue();
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.SetDisabledValue();
 		}
 
 		public override void SetFromMemoryArea(byte[] memoryArea)
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.SetFromMemoryArea(memoryArea);
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.SetFromMemoryArea(memoryArea);
 		}
 
 		public override void StoreSetting(Props settings)
 		{
-			if (_control is DataLogEnabled baseClass)
-				baseClass.StoreSetting(settings);
+			if (_control is DataLogEnabled dataLogEnabled)
+				dataLogEnabled.StoreSetting(settings);
 		}
 
 		public override string GetDisabledSettingKeyList() { return ""; }
 
 		public override bool RealTimeUpdate()
 		{
-			return _control is DataLogEnabled baseClass && baseClass.RealTimeUpdate();
+			return _control is DataLogEnabled dataLogEnabled && dataLogEnabled.RealTimeUpdate();
 		}
 
 		public override bool MemoryUpdate()
 		{
-			return _control is DataLogEnabled baseClass && baseClass.MemoryUpdate();
+			return _control is DataLogEnabled dataLogEnabled && dataLogEnabled.MemoryUpdate();
 		}
 
 		public override byte[] GetData()
 		{
-			if (_control is DataLogEnabled baseClass)
-				return baseClass.GetData();
+			if (_control is DataLogEnabled dataLogEnabled)
+				return dataLogEnabled.GetData();
 			return null;
 		}
 
@@ -113,15 +113,15 @@ namespace LanreTra.SettingComponents
 		{
 			set
 			{
-				if (_control is DataLogEnabled baseClass)
-					baseClass.SetDataLogFrequency = value;
+				if (_control is DataLogEnabled dataLogEnabled)
+					dataLogEnabled.SetDataLogFrequency = value;
 			}
 		}
 
 		public override float PrintSetting(PrintPageEventArgs e, Font printFont, float x, float y, float spacing)
 		{
-			if (_control is DataLogEnabled baseClass)
-				return baseClass.PrintSetting(e, printFont, x, y, spacing);
+			if (_control is DataLogEnabled dataLogEnabled)
+				return dataLogEnabled.PrintSetting(e, printFont, x, y, spacing);
 			// Returns y unchanged, so the caller's next print position does not advance when
 			// nothing is printed.
 			return y;

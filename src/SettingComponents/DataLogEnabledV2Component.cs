@@ -57,73 +57,73 @@ namespace LanreTra.SettingComponents
 
         public override void Disable(bool disable)
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.Disable(disable);
+                dataLogEnabledV2.Disable(disable);
             }
         }
 
         public override void LoadSetting(Props settings, bool remove)
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.LoadSetting(settings, remove);
+                dataLogEnabledV2.LoadSetting(settings, remove);
             }
         }
 
         public override void LocalizeForm()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.LocalizeForm();
+                dataLogEnabledV2.LocalizeForm();
             }
         }
 
         public override void RealTimeSettingsUpdate()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.RealTimeSettingsUpdate();
+                dataLogEnabledV2.RealTimeSettingsUpdate();
             }
         }
 
         public override void SetDefault()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.SetDefault();
+                dataLogEnabledV2.SetDefault();
             }
         }
 
         public override void SetDisabledValue()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.SetDisabledValue();
+                dataLogEnabledV2.SetDisabledValue();
             }
         }
 
         public override void SetFromMemoryArea(byte[] memoryArea)
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.SetFromMemoryArea(memoryArea);
+                dataLogEnabledV2.SetFromMemoryArea(memoryArea);
             }
         }
 
         public override void StoreSetting(Props settings)
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                DataLogEnabledV2_input.StoreSetting(settings);
+                dataLogEnabledV2.StoreSetting(settings);
             }
         }
 
         public override string GetDisabledSettingKeyList()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                return DataLogEnabledV2_input.GetDisabledSettingKeyList();
+                return dataLogEnabledV2.GetDisabledSettingKeyList();
             }
             return "";
         }
@@ -133,19 +133,19 @@ namespace LanreTra.SettingComponents
         /// </summary>
         public override bool RealTimeUpdate()
         {
-            return _control is DataLogEnabledV2 DataLogEnabledV2_input && DataLogEnabledV2_input.RealTimeUpdate();
+            return _control is DataLogEnabledV2 dataLogEnabledV2 && dataLogEnabledV2.RealTimeUpdate();
         }
 
         public override bool MemoryUpdate()
         {
-            return _control is DataLogEnabledV2 DataLogEnabledV2_input && DataLogEnabledV2_input.MemoryUpdate();
+            return _control is DataLogEnabledV2 dataLogEnabledV2 && dataLogEnabledV2.MemoryUpdate();
         }
 
         public override byte[] GetData()
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                return DataLogEnabledV2_input.GetData();
+                return dataLogEnabledV2.GetData();
             }
             // Callers must handle null when no data can come from the control.
             return null;
@@ -157,18 +157,18 @@ namespace LanreTra.SettingComponents
         public double SetDataLogFrequency
         {
             set {
-                if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+                if (_control is DataLogEnabledV2 dataLogEnabledV2)
                 {
-                    DataLogEnabledV2_input.SetDataLogFrequency = value;
+                    dataLogEnabledV2.SetDataLogFrequency = value;
                 }
             }
         }
 
         public override float PrintSetting(PrintPageEventArgs e, Font printFont, float x, float y, float spacing)
         {
-            if (_control is DataLogEnabledV2 DataLogEnabledV2_input)
+            if (_control is DataLogEnabledV2 dataLogEnabledV2)
             {
-                return DataLogEnabledV2_input.PrintSetting(e, printFont, x, y, spacing);
+                return dataLogEnabledV2.PrintSetting(e, printFont, x, y, spacing);
             }
             // Returning y unchanged means nothing was printed, so the caller's next line starts at
             // the same position.
