@@ -30,7 +30,7 @@ using Point = System.Windows.Point;
 namespace LanreTra
 {    
     /// <summary>
-    /// Interaction logic for GraphViewer_Window.xaml
+    /// Interaction logic for GraphViewerWindow.xaml
     /// </summary>
     public partial class GraphViewerWindow : Window
     {
@@ -865,7 +865,7 @@ namespace LanreTra
                 SaveImage(sfd.FileName, 3840, 2160);
             }
         }
-        private void mi1140p_Click(object sender, RoutedEventArgs e)
+        private void mi1440p_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();
             sfd.Filter = "PNG Image (*.png)|*.png";
