@@ -457,8 +457,7 @@ namespace LanreTra
         }        
         private void plotGraph_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            (double x, double y) t = plotGraph.GetMouseCoordinates();
-            double x = t.x;
+            double x = plotGraph.GetMouseCoordinates().x;
             // The click is snapped to the nearest whole sample index. Clicks left of sample 0 are
             // ignored.
             x = Math.Round(x);
@@ -512,8 +511,7 @@ namespace LanreTra
             // locked values.
             if(!_clickLock)
             {
-                (double x, double y) t = plotGraph.GetMouseCoordinates();
-                double x = t.x;
+                double x = plotGraph.GetMouseCoordinates().x;
                 x = Math.Round(x);
                 if (x >= 0)
                 {
@@ -1287,10 +1285,10 @@ namespace LanreTra
                             // X 960 and a restored Width of 1280, Left = screen left + 960 - 0.5 *
                             // 1280 = screen left + 320. xOffset turns the window-relative point
                             // into screen coordinates on a monitor that does not start at 0.
-                            Left = xOffset + (temp.X - (1 * (_mouseDown.X / mW)) * Width);
+                            Left = xOffset + (temp.X - (_mouseDown.X / mW) * Width);
                             // Keeps the pointer the same distance below the window top as it was
                             // at the press.
-                            Top = temp.Y - 1 * _mouseDown.Y;
+                            Top = temp.Y - _mouseDown.Y;
                             Window.GetWindow(this)?.DragMove();
                             _mouseDown = new Point(0, 0);
                         }

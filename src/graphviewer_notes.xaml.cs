@@ -34,8 +34,7 @@ namespace LanreTra
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                var window = Window.GetWindow(this);
-                window.DragMove();
+                Window.GetWindow(this).DragMove();
             }
         }
 

@@ -175,8 +175,7 @@ namespace LanreTra.SettingComponents {
                 // A missing key resets the boxes to their defaults and still throws, so the caller
                 // sees the failure.
                 SetDefault();
-                Exception ex = new Exception("No value to set '" + _name + ".'");
-                throw ex;
+                throw new Exception("No value to set '" + _name + ".'");
             }
             // If the stored value is not a number, Int32.Parse throws before the property is
             // removed.
