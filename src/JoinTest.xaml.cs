@@ -17,7 +17,7 @@ namespace LanreTra
             InitializeComponent();
         }
 
-        private void CloseWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void CloseWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             this.Close();
         }
