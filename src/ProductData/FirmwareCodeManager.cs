@@ -101,7 +101,7 @@ namespace LanreTra.ProductData
         {
             if (_codesByKey.ContainsKey(key))
             {
-                string version = _codesByKey[key].DslVersion;
+                string version = _codesByKey[key].DslVersion.ToString();
                 if (_codesByVersion.ContainsKey(version))
                 {
                     _codesByVersion.Remove(version);
