@@ -8,7 +8,7 @@ using System.Windows.Media;
 namespace LanreTra.SettingComponents
 {
     /// <summary>
-    /// Interaction logic for DynamicCurveAddPointPromptXaml.xaml
+    /// Interaction logic for DynamicCurveAddPointPrompt.xaml
     /// </summary>
     public partial class DynamicCurveAddPointPrompt : Window
     {
