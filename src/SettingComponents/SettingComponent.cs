@@ -141,10 +141,10 @@ namespace LanreTra.SettingComponents {
                 case SettingComponentType.LoggingDataOpperations:
                     return new DataLogOpsComponent(setting, session);
                 case SettingComponentType.AdvancedThrottle:
-                    // The advanced throttle variants differ only in the number and the four flags
+                    // The advanced throttle variants differ only in the format and the four flags
                     // passed here. LongFormat and LongFormatNewEndpoints pass identical arguments,
                     // so they build the same component.
-                    return new AdvancedThrottleComponent(setting, 0, true, false, false, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.ORIGINAL_PROGRAM_VALS_FORMAT, true, false, false, false);
                 case SettingComponentType.FileOperations:
                 return new FileOperationsComponent(setting, session);
                 case SettingComponentType.ThunderbirdVoltageCutoff2:
@@ -154,9 +154,9 @@ namespace LanreTra.SettingComponents {
                 case SettingComponentType.CHEATActivationRange:
                     return new CheatRangeComponent(setting);
                 case SettingComponentType.AdvancedThrottleLongFormat:
-                    return new AdvancedThrottleComponent(setting, 1, true, false, false, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PROGRAM_VALS_FORMAT, true, false, false, false);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpoints:
-                    return new AdvancedThrottleComponent(setting, 1, true, false, false, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PROGRAM_VALS_FORMAT, true, false, false, false);
                 case SettingComponentType.TorqueLimit:
                     return new TorqueLimitComponent(setting);
                 case SettingComponentType.RiniControlRPM:
@@ -170,17 +170,17 @@ namespace LanreTra.SettingComponents {
                 case SettingComponentType.ResetLog:
                     return null;
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotorNoSimple:
-                    return new AdvancedThrottleComponent(setting, 2, false, true, false, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, false, true, false, false);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotor:
-                    return new AdvancedThrottleComponent(setting, 2, true, true, false, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, true, true, false, false);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotorExternalGov:
-                    return new AdvancedThrottleComponent(setting, 2, true, true, true, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, true, true, true, false);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotor2ExternalGov:
-                    return new AdvancedThrottleComponent(setting, 2, true, true, true, true);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, true, true, true, true);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotorNoSimpleExternalGov:
-                    return new AdvancedThrottleComponent(setting, 2, false, true, true, false);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, false, true, true, false);
                 case SettingComponentType.AdvancedThrottleLongFormatNewEndpointsMultiRotor2NoSimpleExternalGov:
-                    return new AdvancedThrottleComponent(setting, 2, false, true, true, true);
+                    return new AdvancedThrottleComponent(setting, AdvancedThrottle.LONG_PLUS_EXTERNAL_GOV_PROGRAM_VALS_FORMAT, false, true, true, true);
                 case SettingComponentType.OnTimeLogOpperations:
                     return null;
                 case SettingComponentType.RX2Mode:
