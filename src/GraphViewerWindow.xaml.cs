@@ -557,7 +557,7 @@ namespace LanreTra
 
         #region title_bar
         
-        private void CloseWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void CloseWindow_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             //close window
             if(_currentSession != null && _saved == false)
