@@ -86,25 +86,25 @@ namespace LanreTra.SettingComponents
 		}
 		public void Localize()
 		{
-			var m_mult = AppData.Instance.MultiLang;
-			lblTitleBar.Content = m_mult.GetEntryByID("MotorandGearingInformation").GetText();
-			gbGearingInfo.Header = m_mult.GetEntryByID("GearingInformation").GetText();
-			tbGearInfoHeader.Text = m_mult.GetEntryByID("GearMethods").GetText();
-			rbPinion.Content = m_mult.GetEntryByID("PinionMainGear").GetText();
-			lblTeethPinion.Content = m_mult.GetEntryByID("teethonPinion").GetText();
-			lblTeethMainGear.Content = m_mult.GetEntryByID("teethonMainGear").GetText();
-			rbSpec.Content = m_mult.GetEntryByID("SpecifiedGearRatio").GetText();
-			lblGearRatio.Content = m_mult.GetEntryByID("to1gearratio").GetText();
-			rbNoGear.Content = m_mult.GetEntryByID("NoGearingDirectDrive").GetText();
-			gbMotorInfo.Header = m_mult.GetEntryByID("MotorInformation").GetText();
-			lblMotorKV.Content = m_mult.GetEntryByID("kVofMotor").GetText();
-			lblMotorPole.Content = m_mult.GetEntryByID("motorPoles").GetText();
-			tbPoleCountIns.Text = m_mult.GetEntryByID("label6").GetText();
-			tbCantFindInfo.Text = m_mult.GetEntryByID("label7").GetText();
-			gbAltMethod.Header = m_mult.GetEntryByID("AlternativeMethod").GetText();
-			tbUnableToDetermine.Text = m_mult.GetEntryByID("label1").GetText();
-			tbProcedWithAlt.Text = m_mult.GetEntryByID("UseAltMethod").GetText();
-			btnOpenAlternateMethod.Content = m_mult.GetEntryByID("NotKnowPole").GetText();
+			var multiLang = AppData.Instance.MultiLang;
+			lblTitleBar.Content = multiLang.GetEntryByID("MotorandGearingInformation").GetText();
+			gbGearingInfo.Header = multiLang.GetEntryByID("GearingInformation").GetText();
+			tbGearInfoHeader.Text = multiLang.GetEntryByID("GearMethods").GetText();
+			rbPinion.Content = multiLang.GetEntryByID("PinionMainGear").GetText();
+			lblTeethPinion.Content = multiLang.GetEntryByID("teethonPinion").GetText();
+			lblTeethMainGear.Content = multiLang.GetEntryByID("teethonMainGear").GetText();
+			rbSpec.Content = multiLang.GetEntryByID("SpecifiedGearRatio").GetText();
+			lblGearRatio.Content = multiLang.GetEntryByID("to1gearratio").GetText();
+			rbNoGear.Content = multiLang.GetEntryByID("NoGearingDirectDrive").GetText();
+			gbMotorInfo.Header = multiLang.GetEntryByID("MotorInformation").GetText();
+			lblMotorKV.Content = multiLang.GetEntryByID("kVofMotor").GetText();
+			lblMotorPole.Content = multiLang.GetEntryByID("motorPoles").GetText();
+			tbPoleCountIns.Text = multiLang.GetEntryByID("label6").GetText();
+			tbCantFindInfo.Text = multiLang.GetEntryByID("label7").GetText();
+			gbAltMethod.Header = multiLang.GetEntryByID("AlternativeMethod").GetText();
+			tbUnableToDetermine.Text = multiLang.GetEntryByID("label1").GetText();
+			tbProcedWithAlt.Text = multiLang.GetEntryByID("UseAltMethod").GetText();
+			btnOpenAlternateMethod.Content = multiLang.GetEntryByID("NotKnowPole").GetText();
 		}
 		private void TitleBarBorder_MouseDown(object sender, MouseButtonEventArgs e)
 		{
