@@ -132,7 +132,7 @@ namespace LanreTra.SettingComponents
                         break;
 
                     case "CHECKBOX_DEFAULT_VALUE":
-                        _checkboxDefaultValue = (option.Value != 0) ? true : false;
+                        _checkboxDefaultValue = option.Value != 0;
                         break;
 
                     case "CHECKBOX_NAME":
